@@ -5,7 +5,7 @@ using Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.HttpMessages;
-using SellaRo.Assets.Scripts.Common.PurchaseCommon;
+using static SellaRo.Assets.Scripts.Common.PurchaseCommon;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;

@@ -1,6 +1,6 @@
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Client.InGamePurchase;
-using SellaRo.Assets.Scripts.Common.PurchaseCommon;
+using static SellaRo.Assets.Scripts.Common.PurchaseCommon;
 using UnityEngine;
 
 namespace SellaRo.Assets.Scripts.Client.Tests

@@ -1,7 +1,7 @@
 using System;
 using SellaRo.Assets.Scripts.Client.InGamePurchase;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
-using SellaRo.Assets.Scripts.Common.PurchaseCommon;
+using static SellaRo.Assets.Scripts.Common.PurchaseCommon;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.Purchasing;

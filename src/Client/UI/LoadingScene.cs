@@ -1,9 +1,9 @@
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using SellaRo.Assets.Scripts.Client.Common;
-using SellaRo.Assets.Scripts.Client.UI.Screens.MainScreen;
+using static SellaRo.Assets.Scripts.Client.UI.Screens.MainScreen;
 using Scripts.Client.Common;
 using Scripts.Client.UI.BasicControls;
 

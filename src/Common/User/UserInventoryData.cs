@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 
 namespace SellaRo.Assets.Scripts.Common.User
 {

@@ -1,11 +1,11 @@
 using Assets.Scripts.Client.Common.User;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.Common.App42Cloud;
 using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Controls.Leaderboard;
-using SellaRo.Assets.Scripts.Client.UI.Screens.MainScreen;
+using static SellaRo.Assets.Scripts.Client.UI.Screens.MainScreen;
 using SellaRo.Assets.Scripts.Common;
 using Scripts.Client.Common;
 using Scripts.Client.UI.BasicControls;

@@ -190,7 +190,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         private void AutoEquipHeroes(global::Common.Assets.Scripts.Common.HttpMessages.ReportCampaignFightEndMessage.ResponseData responseData)
         {
             // Level 2 of Event1 raises every Original-tier inventory hero by one tier.
-            if (GamePlayContext.CurrentFightRace == EnemyRace.Event1 && GamePlayContext.CurrentFightLevelOrder == 2)
+            if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Event1 && GamePlayContext.CurrentFightLevelOrder == 2)
             {
                 foreach (var heroData in ClientUserDataManager.Instance.UserData.InventoryHeroes.Where(h => h.Tier == HeroTier.Original))
                 {
@@ -199,7 +199,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 }
             }
 
-            if (GamePlayContext.CurrentFightRace == EnemyRace.Event1 && GamePlayContext.CurrentFightLevelOrder == 3)
+            if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Event1 && GamePlayContext.CurrentFightLevelOrder == 3)
             {
                 var yiCard = responseData.Rewards.FirstOrDefault(r => r is ClientRewardHeroCard && (r as ClientRewardHeroCard).HeroData.OccupationName == "Player Hero Yi") as ClientRewardHeroCard;
                 if (yiCard != null)
@@ -216,7 +216,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     }
                 }
             }
-            else if (GamePlayContext.CurrentFightRace == EnemyRace.Event1 && GamePlayContext.CurrentFightLevelOrder == 6)
+            else if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Event1 && GamePlayContext.CurrentFightLevelOrder == 6)
             {
                 var nicoleCard = responseData.Rewards.FirstOrDefault(r => r is ClientRewardHeroCard && (r as ClientRewardHeroCard).HeroData.OccupationName == "Player Hero Nicole") as ClientRewardHeroCard;
                 // Nicole only takes back-row slot 1 of set 1, and only when that slot is free.
@@ -353,13 +353,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             {
                 _rewardDisplayed = false;
 
-                // The anchor layout is picked by the total atom count, not the shown count: with 4
-                // atoms, RewardsAnchorsLists[3] is used and must hold at least 4 anchors. With
-                // more than 6 atoms, atomRewards.Count - 1 is past the end of the six-entry
-                // RewardsAnchorsLists.
+                // The anchor layout is picked by the shown count: with 4 atoms,
+                // RewardsAnchorsLists[3] is used and must hold at least 4 anchors. With more than
+                // 6 atoms, the six-anchor layout RewardsAnchorsLists[5] is used.
                 var rewardObj = global::Scripts.Client.Common.ResourceManager.InstantiateRectTransformPrefab("UICommon", // bundle name
                     string.Format("Controls/{0}", atomRewards[i].GetType().Name),
-                    RewardsAnchorsLists[atomRewards.Count - 1][i].gameObject,
+                    RewardsAnchorsLists[Mathf.Min(MaxDisplayRewards, atomRewards.Count) - 1][i].gameObject,
                     Vector2.zero);
                 rewardObj.GetComponent<CampaignFightEndReward>().SetReward(atomRewards[i]);
                 rewardObj.GetComponent<CampaignFightEndReward>().SetSortingLayer(Screen.SortingLayerName, 2);
@@ -372,7 +371,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     // The lambda reads the loop variable i when the animation event fires. The
                     // loop waits for _rewardDisplayed before advancing i, and this event is set to
                     // fire before the one at 1f that sets it, so i still refers to this reward.
-                    SellaRo.Assets.Scripts.Client.Common.Helpers.AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RareRewardShow", 0.9756098f, () => OnRewardTouchScreen(RewardsAnchorsLists[atomRewards.Count - 1][i].gameObject));
+                    SellaRo.Assets.Scripts.Client.Common.Helpers.AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RareRewardShow", 0.9756098f, () => OnRewardTouchScreen(RewardsAnchorsLists[Mathf.Min(MaxDisplayRewards, atomRewards.Count) - 1][i].gameObject));
                     SellaRo.Assets.Scripts.Client.Common.Helpers.AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RareRewardShow", 0f, OnRareRewardStart);
                 }
                 else
@@ -380,7 +379,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator.SetTrigger("ShowReward");
 
                     SellaRo.Assets.Scripts.Client.Common.Helpers.AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RewardShow", 1f, OnRewardDisplayed);
-                    SellaRo.Assets.Scripts.Client.Common.Helpers.AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RewardShow", 0.8333333f, () => OnRewardTouchScreen(RewardsAnchorsLists[atomRewards.Count - 1][i].gameObject));
+                    SellaRo.Assets.Scripts.Client.Common.Helpers.AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RewardShow", 0.8333333f, () => OnRewardTouchScreen(RewardsAnchorsLists[Mathf.Min(MaxDisplayRewards, atomRewards.Count) - 1][i].gameObject));
                 }
                 
                 _rewardObjs.Add(rewardObj);
@@ -446,7 +445,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             }
 
             if (!TutorialManager.Instance.TutorialViewed(TutorialManager.TutorialType.TutorialMythril)
-                && GamePlayContext.CurrentFightRace == EnemyRace.Event1 && GamePlayContext.CurrentFightLevelOrder == 4)
+                && GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Event1 && GamePlayContext.CurrentFightLevelOrder == 4)
             {
                 TutorialManager.Instance.DisplayTutorial(TutorialManager.TutorialType.TutorialMythril, 0f);
             }

@@ -13,7 +13,7 @@ using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.PlayerStats;
 using Scripts.Client.Common;
 using Scripts.Client.GamePlay;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Common.Configs;
 using Assets.Scripts.Client.GamePlay.Configs;
@@ -24,9 +24,9 @@ using Assets.Scripts.Client.Common.User;
 using SellaRo.Assets.Scripts.Common.User;
 using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
-using SellaRo.Assets.Scripts.Common.DailyBonus;
+using static SellaRo.Assets.Scripts.Common.DailyBonus;
 using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
-using SellaRo.Assets.Scripts.Common.PurchaseCommon;
+using static SellaRo.Assets.Scripts.Common.PurchaseCommon;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.GamePlay;
@@ -101,14 +101,14 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens {
 		private void SetupMonsters(CampaignRace race, int levelOrder) {
 			List<LevelMonsterData> monsters = new List<LevelMonsterData>();
 
-			if (race >= CampaignRace.Daemon)
+			if (race >= CampaignRace.RaceDaily)
 			{
 				var waveCount = GamePlayConfigManager.Instance.GetWaveCount(race, levelOrder);
 				for (var waveIndex = 0; waveIndex < waveCount; waveIndex++)
 				{
 					List<LevelMonsterData> frontRowMonsterConfigs = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(race, levelOrder, waveIndex, true);
 					var frontRowMonsterCount = frontRowMonsterConfigs.Count;
-					List<LevelMonsterData> backRowMonsterConfigs = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(race, levelOrder, waveIndex, true);
+					List<LevelMonsterData> backRowMonsterConfigs = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(race, levelOrder, waveIndex, false);
 
 					monsters.AddRange(frontRowMonsterConfigs.Select((LevelMonsterData t, int j) => SellaRo.Assets.Scripts.Client.GamePlay.CampaignAIPlayer.AdjustMonsterDataForDailyCampaign(t, ClientUserDataManager.Instance.UserData.DailyCampaign, Race, levelOrder, waveIndex, j + 0)).ToList<LevelMonsterData>());
 					// The slot index continues after the front row. With 3 front-row monsters, the
@@ -218,7 +218,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens {
 		}
 
 		private void SetupTitleAndDescription(CampaignRace race, int levelOrder) {
-			if (race >= CampaignRace.Daemon)
+			if (race >= CampaignRace.RaceDaily)
 			{
 				// Daemon and later races show the level order alone.
 				Title.text = string.Format("{0} {1}", LanguageManager.Instance.GetTextValue("UI.Common.Level"), levelOrder);

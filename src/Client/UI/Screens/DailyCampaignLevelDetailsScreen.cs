@@ -12,15 +12,15 @@ using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
-using SellaRo.Assets.Scripts.Common.DailyBonus;
+using static SellaRo.Assets.Scripts.Common.DailyBonus;
 using SellaRo.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Common.PlayerStats;
-using SellaRo.Assets.Scripts.Common.PurchaseCommon;
+using static SellaRo.Assets.Scripts.Common.PurchaseCommon;
 using SellaRo.Assets.Scripts.Common.User;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
 using Assets.Scripts.Client.GamePlay.Configs;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using GlobalCommon = Common.Assets.Scripts.Common.GlobalCommon;
 using Common.Assets.Scripts.Common.HttpMessages;
 using Scripts.Client.Common;
 using Scripts.Client.GamePlay;
@@ -148,8 +148,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 			List<LevelMonsterData> levelMonsterDatas = new List<LevelMonsterData>();
 
 			int waveCount = GamePlayConfigManager.Instance.GetWaveCount(race, levelOrder);
-			// Wave indexes start at 1 and include waveCount.
-			for (int waveIndex = 1; waveIndex <= waveCount; waveIndex++)
+			// Wave indexes start at 0 and stop before waveCount.
+			for (int waveIndex = 0; waveIndex < waveCount; waveIndex++)
 			{
 				List<LevelMonsterData> frontRow = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(race, levelOrder, waveIndex, true);
 				int frontRowMonsterCount = frontRow.Count;

@@ -47,6 +47,14 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         /// </summary>
         public static int StartupPanelIndex = 0;
 
+        /// <summary>
+        /// Indices into SubPanels, NavigationButtons and the scroll view items.
+        /// </summary>
+        public enum PanelTypes
+        {
+            InAppPurchases = 2,
+        }
+
         public TMP_Text GoldCount;
         public TMP_Text DiamondCount;
         public TMP_Text StaminaCount;

@@ -86,7 +86,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             {
                 string prefabName;
 
-                // Only the earth element shard has a prefab; any other reward type throws and
+                // All five element shard types share one prefab; any other reward type throws and
                 // stops the remaining items from being built.
                 switch (_rewards[i].RewardType)
                 {
@@ -99,6 +99,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     case ClientRewardBase.RewardType.Mythril:
                         prefabName = "ClientRewardMythril";
                         break;
+                    case ClientRewardBase.RewardType.ElementShardGold:
+                    case ClientRewardBase.RewardType.ElementShardWood:
+                    case ClientRewardBase.RewardType.ElementShardWater:
+                    case ClientRewardBase.RewardType.ElementShardFire:
                     case ClientRewardBase.RewardType.ElementShardEarth:
                         prefabName = "ClientRewardElementShard";
                         break;

@@ -14,7 +14,7 @@ using Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
 using TMPro;
 using UnityEngine.UI;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Screens
 {
@@ -113,7 +113,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             }
             if (RefreshOnlineShopPanelProductPanels)
             {
-                var onlineShopPanel = MainScreen.Instance.GetSubPanel<OnlineShopPanel>((int)MainScreen.MainScreenSubPanelLayout.Shop);
+                var onlineShopPanel = MainScreen.Instance.GetSubPanel<OnlineShopPanel>((int)MainScreen.PanelTypes.InAppPurchases);
                 onlineShopPanel.ShowHeroPacks();
             }
             if (RewardsCollected != null)

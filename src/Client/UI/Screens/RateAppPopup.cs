@@ -24,7 +24,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             var re = new RateTheAppMessage(new RateTheAppMessage.RequestData());
             HttpMessageManager.SendHttpMessage<RateTheAppMessage.RequestData, RateTheAppMessage.ResponseData>(re, OnRateAppFinished, null);
             // The store page opens and the popup closes without waiting for the server reply.
-            Application.OpenURL(MyRemoteSettings.AppUrl_GooglePlayStore);
+            Application.OpenURL(RemoteSettingsTest.AppUrl_GooglePlayStore);
             ScreenStack.Instance.RemoveScreen(this);
         }
 

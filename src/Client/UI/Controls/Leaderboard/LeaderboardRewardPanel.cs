@@ -2,8 +2,8 @@ using System;
 using Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
 using SellaRo.Assets.Scripts.Common;
-using SellaRo.Assets.Scripts.Common.DailyBonus;
-using SellaRo.Assets.Scripts.Common.LeaderboardRewards;
+using static SellaRo.Assets.Scripts.Common.DailyBonus;
+using static SellaRo.Assets.Scripts.Common.LeaderboardRewards;
 using TMPro;
 using UnityEngine;
 

@@ -107,7 +107,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.MarketPlace
                 // Any price type other than Diamond falls through to the gold tag.
                 InlineSpritesHelper.SpriteTag moneySprite = specialOffer.RequiredPriceType == UserSpecialOfferData.PriceType.Diamond
                     ? InlineSpritesHelper.SpriteTag.Diamond
-                    : InlineSpritesHelper.SpriteTag.Glod;
+                    : InlineSpritesHelper.SpriteTag.Gold;
                 DiamondPrice.text = string.Format("{0} {1}", InlineSpritesHelper.SetSizeAndVerticalOffset(InlineSpritesHelper.GetSpriteTag(moneySprite), 150, -0.15f), specialOffer.Price);
                 ButtonBuy.interactable = true;
             }

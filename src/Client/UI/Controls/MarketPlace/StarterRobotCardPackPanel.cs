@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using DebugProject = SellaRo.Assets.Scripts.Client.Common.Debug;
+using DebugProject = UnityEngine.Debug;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Controls.MarketPlace
 {

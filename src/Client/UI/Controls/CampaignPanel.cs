@@ -1,0 +1,68 @@
+using Assets.Scripts.Client.Common.User;
+using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SmartLocalization;
+using TMPro;
+using UnityEngine.UI;
+using static Common.Assets.Scripts.Common.GlobalCommon;
+
+namespace SellaRo.Assets.Scripts.Client.UI.Controls
+{
+    /// <summary>
+    /// MainScreen's campaign page: opens the details of the user's current level and of today's
+    /// daily rift level. The statics tell the menu which level the last fight replayed, and which
+    /// scene the fights load.
+    /// </summary>
+    public class CampaignPanel : MainScreen.SubPanel
+    {
+        /// <summary>
+        /// "Use Level Scene" loads each level's own scene; any other value is loaded for every
+        /// level.
+        /// </summary>
+        public static string SceneName = "Use Level Scene";
+
+        public static bool PlayedOldLevel;
+        public static CampaignRace PlayedRace;
+        public static int PlayedLevelOrder;
+
+        public Button ButtonCurrentLevel;
+        public TMP_Text CurrentLevelText;
+        public Button ButtonDailyRift;
+
+        private void Start()
+        {
+            ButtonCurrentLevel.onClick.AddListener(OnCurrentLevelClicked);
+            ButtonDailyRift.onClick.AddListener(OnDailyRiftClicked);
+            var campaign = ClientUserDataManager.Instance.UserData.Campaign;
+            CurrentLevelText.text = string.Format("{0} {1}-{2}", LanguageManager.Instance.GetTextValue("UI.Common.Level"), 1 + (int)campaign.Race, campaign.LevelOrder);
+        }
+
+        public override void GettingFocus()
+        {
+        }
+
+        public override void LostFocus()
+        {
+        }
+
+        private void OnCurrentLevelClicked()
+        {
+            var campaign = ClientUserDataManager.Instance.UserData.Campaign;
+            ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<CampaignLevelDetailsScreen>("Screens/CampaignLevelDetailsScreen/Screen", screen =>
+            {
+                screen.Race = campaign.Race;
+                screen.LevelOrder = campaign.LevelOrder;
+            }, ScreenFade.FadeinTypes.ClassicPopup, true));
+        }
+
+        private void OnDailyRiftClicked()
+        {
+            var dailyCampaign = ClientUserDataManager.Instance.UserData.DailyCampaign;
+            ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<DailyCampaignLevelDetailsScreen>("Screens/DailyCampaignLevelDetailsScreen/Screen", screen =>
+            {
+                screen.Race = dailyCampaign.Race;
+                screen.LevelOrder = dailyCampaign.LevelOrder;
+            }, ScreenFade.FadeinTypes.ClassicPopup, true));
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SellaRo.Assets.Scripts.Common.ClientRewards
+{
+    /// <summary>
+    /// An item bought with diamonds.
+    /// </summary>
+    public interface IDiamondExchanged
+    {
+        int DiamondCost { get; set; }
+    }
+}
