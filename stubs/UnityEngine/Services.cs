@@ -50,9 +50,11 @@ namespace UnityEngine
             Write(LogType.Exception, exception);
         }
 
+        /// <summary>Prints the message, then raises Application.logMessageReceived.</summary>
         private static void Write(LogType type, object message)
         {
             Console.WriteLine(type == LogType.Log ? "" + message : type + ": " + message);
+            Application.RaiseLogMessageReceived("" + message, type == LogType.Log ? "" : Environment.StackTrace, type);
         }
     }
 
@@ -73,6 +75,20 @@ namespace UnityEngine
 
     public static class Application
     {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        /// <summary>Raised for every Debug.Log, LogWarning, LogError, LogException and failed Assert.</summary>
+        public static event LogCallback logMessageReceived;
+
+        internal static void RaiseLogMessageReceived(string condition, string stackTrace, LogType type)
+        {
+            var handler = logMessageReceived;
+            if (handler != null)
+            {
+                handler(condition, stackTrace, type);
+            }
+        }
+
         /// <summary>From the setting GAME_PLATFORM (a RuntimePlatform name), Android when unset.</summary>
         public static RuntimePlatform platform
         {

@@ -1,6 +1,7 @@
-// Stand-in for Unity UI (UnityEngine.UI: Selectable, Button, Toggle, Graphic, Image, Text,
+// Stand-in for Unity UI (UnityEngine.UI: Selectable, Button, Toggle, ToggleGroup, Graphic, Image, Text,
 // CanvasScaler) and UnityEngine.CanvasGroup: widget state, clicks only on active, interactable widgets.
 using System;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -91,10 +92,16 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged = new ToggleEvent();
 
+        /// <summary>The group this toggle belongs to, or null.</summary>
+        public ToggleGroup group;
+
         [SerializeField]
         private bool m_IsOn;
 
-        /// <summary>Setting a new value fires onValueChanged.</summary>
+        /// <summary>
+        /// Setting a new value fires onValueChanged. Turning on a toggle of a group turns the group's
+        /// other toggles off; the group's last toggle on stays on unless the group allows switching off.
+        /// </summary>
         public bool isOn
         {
             get { return m_IsOn; }
@@ -104,8 +111,38 @@ namespace UnityEngine.UI
                 {
                     return;
                 }
+                if (!value && group != null && !group.allowSwitchOff)
+                {
+                    return;
+                }
                 m_IsOn = value;
                 onValueChanged.Invoke(value);
+                if (value && group != null)
+                {
+                    group.TurnOffOthers(this);
+                }
+            }
+        }
+
+        internal void SetOffInGroup()
+        {
+            m_IsOn = false;
+            onValueChanged.Invoke(false);
+        }
+    }
+
+    /// <summary>Keeps at most one of its toggles on (the toggles name it in their group field).</summary>
+    public class ToggleGroup : Behaviour
+    {
+        public bool allowSwitchOff;
+
+        internal void TurnOffOthers(Toggle on)
+        {
+            var others = EngineLoop.AllObjects.SelectMany(o => o.GetComponents<Toggle>())
+                .Where(t => t != on && t.group == this && t.isOn).ToList();
+            foreach (var toggle in others)
+            {
+                toggle.SetOffInGroup();
             }
         }
     }

@@ -5,15 +5,14 @@ using UnityEngine;
 namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
 {
     /// <summary>
-    /// A named piece of work that runs as a coroutine on a host object kept across scenes, so it
+    /// A named piece of work that runs as a coroutine on its own object kept across scenes, so it
     /// outlives the screen that started it. The work starts on the next frame, which lets the
     /// creator subscribe to OnFinished and show a loading circle first; OnFinished fires once, when
-    /// the work ends or is stopped.
+    /// the work ends or is stopped, and then the object is destroyed, so a finished action
+    /// compares equal to null (SocialPanel relies on it).
     /// </summary>
-    public class PendingAction
+    public class PendingAction : MonoBehaviour
     {
-        private static Host _host;
-
         private Coroutine _coroutine;
 
         public string Name { get; private set; }
@@ -24,13 +23,13 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
 
         public static PendingAction CreateNew(string name, Func<IEnumerator> action, Action<PendingAction> onFinished = null)
         {
-            return Start(name, () => action(), onFinished);
+            return CreateAndStart(name, () => action(), onFinished);
         }
 
         public static PendingAction CreateNewWithGenericArg<T>(string name, Func<T, IEnumerator> action,
             Action<PendingAction> onFinished, T arg)
         {
-            return Start(name, () => action(arg), onFinished);
+            return CreateAndStart(name, () => action(arg), onFinished);
         }
 
         public void Stop()
@@ -40,19 +39,22 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
                 return;
             }
 
-            GetHost().StopCoroutine(_coroutine);
+            StopCoroutine(_coroutine);
             Finish();
         }
 
-        private static PendingAction Start(string name, Func<IEnumerator> action, Action<PendingAction> onFinished)
+        private static PendingAction CreateAndStart(string name, Func<IEnumerator> action, Action<PendingAction> onFinished)
         {
-            var pendingAction = new PendingAction { Name = name };
+            var actionObject = new GameObject(name);
+            DontDestroyOnLoad(actionObject);
+            var pendingAction = actionObject.AddComponent<PendingAction>();
+            pendingAction.Name = name;
             if (onFinished != null)
             {
                 pendingAction.OnFinished += onFinished;
             }
 
-            pendingAction._coroutine = GetHost().StartCoroutine(pendingAction.Run(action));
+            pendingAction._coroutine = pendingAction.StartCoroutine(pendingAction.Run(action));
             return pendingAction;
         }
 
@@ -70,24 +72,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
             {
                 OnFinished(this);
             }
-        }
-
-        private static Host GetHost()
-        {
-            if (_host == null)
-            {
-                var hostObject = new GameObject("PendingActions");
-                UnityEngine.Object.DontDestroyOnLoad(hostObject);
-                _host = hostObject.AddComponent<Host>();
-            }
-            return _host;
-        }
-
-        /// <summary>
-        /// Runs the coroutines of every pending action.
-        /// </summary>
-        private class Host : MonoBehaviour
-        {
+            Destroy(gameObject);
         }
     }
 }
