@@ -12,6 +12,7 @@ using System.Threading;
 using Common.Assets.Scripts.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Common.User;
 
 namespace GameServerStandIn
@@ -22,6 +23,11 @@ namespace GameServerStandIn
     public partial class UsersFile
     {
         public List<UserData> Users = new List<UserData>();
+
+        /// <summary>
+        /// When each user's stamina was last counted, by user id.
+        /// </summary>
+        public Dictionary<int, DateTime> StaminaCountedAt = new Dictionary<int, DateTime>();
     }
 
     /// <summary>
@@ -211,6 +217,11 @@ namespace GameServerStandIn
                 throw new InvalidOperationException("Unknown user " + userId);
             }
 
+            if (user != null)
+            {
+                RegainStamina(user);
+            }
+
             var request = (IBinarySerializable)Activator.CreateInstance(handler.GetParameters()[1].ParameterType);
             using (var reader = new BinaryReader(new MemoryStream(requestBytes)))
             {
@@ -218,6 +229,20 @@ namespace GameServerStandIn
             }
             var response = (IBinarySerializable)handler.Invoke(this, new object[] { user, request });
             return response.ToBytes();
+        }
+
+        /// <summary>
+        /// Stamina comes back over time as it does on the client.
+        /// </summary>
+        private void RegainStamina(UserData user)
+        {
+            var now = DateTime.UtcNow;
+            DateTime countedAt;
+            if (File.StaminaCountedAt.TryGetValue(user.UserId, out countedAt))
+            {
+                UserStaminaManager.RegainStamina(user, now - countedAt);
+            }
+            File.StaminaCountedAt[user.UserId] = now;
         }
 
         private static byte[] ReadBody(HttpListenerRequest request)

@@ -27,11 +27,6 @@ namespace MiniJSON_VIDE
             }
         }
 
-        public static string Serialize(object obj)
-        {
-            return JsonConvert.SerializeObject(obj);
-        }
-
         private static object ToPlain(JToken token)
         {
             switch (token.Type)

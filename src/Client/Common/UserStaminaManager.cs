@@ -1,6 +1,7 @@
 using System;
 using Assets.Scripts.Client.Common.User;
 using Common.Assets.Scripts.Common;
+using SellaRo.Assets.Scripts.Common.User;
 using UnityEngine;
 
 namespace SellaRo.Assets.Scripts.Client.Common
@@ -27,7 +28,14 @@ namespace SellaRo.Assets.Scripts.Client.Common
 
         private void Update()
         {
-            var userData = ClientUserDataManager.Instance.UserData;
+            RegainStamina(ClientUserDataManager.Instance.UserData, TimeSpan.FromSeconds(Time.deltaTime));
+        }
+
+        /// <summary>
+        /// Counts the refill down by the time that passed; the game server counts the same way.
+        /// </summary>
+        public static void RegainStamina(UserData userData, TimeSpan elapsed)
+        {
             var maxStamina = GlobalCommon.GetUserMaxStamina(userData.DoubleStamina);
             if (userData.CurrentStamina >= maxStamina)
             {
@@ -36,7 +44,7 @@ namespace SellaRo.Assets.Scripts.Client.Common
                 return;
             }
 
-            userData.StaminaRefillCountDown -= TimeSpan.FromSeconds(Time.deltaTime);
+            userData.StaminaRefillCountDown -= elapsed;
             while (userData.StaminaRefillCountDown <= TimeSpan.Zero && userData.CurrentStamina < maxStamina)
             {
                 userData.CurrentStamina++;
