@@ -99,10 +99,6 @@ namespace SellaRo.Assets.Scripts.Client
             App42ClientManager.Instance.SignIn(userData.UserId);
             UnityPurchaser.UserId = userData.UserId;
             UnityPurchaser.Initialize();
-            if (MainScreen.Instance != null)
-            {
-                ScreenStack.Instance.RemoveScreen(MainScreen.Instance, ScreenFade.FadeoutTypes.None);
-            }
             StartCoroutine(ScreenStack.Instance.PushScreenNew<MainScreen>("Screens/MainScreen/Screen"));
         }
 

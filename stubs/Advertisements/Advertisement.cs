@@ -1,6 +1,5 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements): no ad is ready unless a test sets
-// Advertisement.TestAdReady. Show answers at once: Failed when no ad is ready, otherwise
-// Advertisement.TestShowResult (Finished unless a test says otherwise).
+// Advertisement.TestAdReady. Show answers at once: Failed when no ad is ready, otherwise Finished.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -23,9 +22,6 @@ namespace UnityEngine.Advertisements
         /// <summary>Test hook: whether an ad is ready, for every placement.</summary>
         public static bool TestAdReady;
 
-        /// <summary>Test hook: how a shown ad ends.</summary>
-        public static ShowResult TestShowResult = ShowResult.Finished;
-
         public static bool IsReady(string placementId)
         {
             return TestAdReady;
@@ -33,11 +29,7 @@ namespace UnityEngine.Advertisements
 
         public static void Show(string placementId, ShowOptions showOptions)
         {
-            var result = TestAdReady ? TestShowResult : ShowResult.Failed;
-            if (showOptions != null && showOptions.resultCallback != null)
-            {
-                showOptions.resultCallback(result);
-            }
+            showOptions.resultCallback(TestAdReady ? ShowResult.Finished : ShowResult.Failed);
         }
     }
 }

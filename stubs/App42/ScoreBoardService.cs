@@ -1,6 +1,6 @@
 // Stand-in for the App42 score-board service (com.shephertz.app42.paas.sdk.csharp.game): boards
 // ("games") and their rankings come from App42Data. Error codes: 3002 for a board it does not
-// know, 3004 for a user with no score on the board (both HTTP 404).
+// know, 3004 for a user with no score on the board.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -9,7 +9,6 @@ namespace com.shephertz.app42.paas.sdk.csharp.game
 {
     public class Game
     {
-        public string name;
         public IList<Score> scoreList = new List<Score>();
 
         public class Score
@@ -27,11 +26,6 @@ namespace com.shephertz.app42.paas.sdk.csharp.game
             {
                 return value;
             }
-
-            public string GetRank()
-            {
-                return rank;
-            }
         }
     }
 
@@ -43,7 +37,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.game
             var ranking = GetRanking(gameName, callBack);
             if (ranking != null)
             {
-                callBack.OnSuccess(new Game {name = gameName, scoreList = ranking.Take(max).ToList()});
+                callBack.OnSuccess(new Game {scoreList = ranking.Take(max).ToList()});
             }
         }
 
@@ -60,11 +54,11 @@ namespace com.shephertz.app42.paas.sdk.csharp.game
             if (score == null)
             {
                 callBack.OnException(new App42Exception(
-                    "Scores for the user '" + userName + "' do not exist.", 404, 3004));
+                    "Scores for the user '" + userName + "' do not exist.", 3004));
                 return;
             }
 
-            callBack.OnSuccess(new Game {name = gameName, scoreList = new List<Game.Score> {score}});
+            callBack.OnSuccess(new Game {scoreList = new List<Game.Score> {score}});
         }
 
         private static List<Game.Score> GetRanking(string gameName, App42CallBack callBack)
@@ -72,7 +66,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.game
             List<App42Data.ScoreEntry> scores;
             if (gameName == null || !App42Data.Leaderboards.TryGetValue(gameName, out scores))
             {
-                callBack.OnException(new App42Exception("Game with the name '" + gameName + "' does not exist.", 404, 3002));
+                callBack.OnException(new App42Exception("Game with the name '" + gameName + "' does not exist.", 3002));
                 return null;
             }
 

@@ -15,18 +15,11 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
     public class App42Exception : Exception
     {
-        private readonly int _httpErrorCode;
         private readonly int _appErrorCode;
 
-        public App42Exception(string message, int httpErrorCode, int appErrorCode) : base(message)
+        public App42Exception(string message, int appErrorCode) : base(message)
         {
-            _httpErrorCode = httpErrorCode;
             _appErrorCode = appErrorCode;
-        }
-
-        public int GetHttpErrorCode()
-        {
-            return _httpErrorCode;
         }
 
         public int GetAppErrorCode()
@@ -51,8 +44,4 @@ namespace com.shephertz.app42.paas.sdk.csharp
             return new UserService();
         }
     }
-}
-
-namespace com.shephertz.app42.paas.sdk.csharp.reward
-{
 }

@@ -1,6 +1,6 @@
 // Stand-in for the App42 user service (com.shephertz.app42.paas.sdk.csharp.user): users and their
-// profiles come from App42Data. Error codes: 2001 (HTTP 400) when creating a user that exists,
-// 2002 (HTTP 404) when authentication fails.
+// profiles come from App42Data. Error codes: 2001 when creating a user that exists, 2002 when
+// authentication fails.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -57,7 +57,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.user
             if (userName == null || !App42Data.Users.TryGetValue(userName, out entry)
                 || (entry.Password != null && entry.Password != password))
             {
-                callBack.OnException(new App42Exception("UserName/Password did not match. Authentication Failed.", 404, 2002));
+                callBack.OnException(new App42Exception("UserName/Password did not match. Authentication Failed.", 2002));
                 return;
             }
 
@@ -68,7 +68,7 @@ namespace com.shephertz.app42.paas.sdk.csharp.user
         {
             if (App42Data.Users.ContainsKey(userName))
             {
-                callBack.OnException(new App42Exception("The request parameters are invalid. Username '" + userName + "' already exists.", 400, 2001));
+                callBack.OnException(new App42Exception("The request parameters are invalid. Username '" + userName + "' already exists.", 2001));
                 return;
             }
 

@@ -51,30 +51,24 @@ namespace GameServerStandIn
 
         private readonly object _lock = new object();
         private readonly string _usersFilePath;
+        private int _port;
         private HttpListener _listener;
         private Thread _thread;
 
         private GameServer(string usersFilePath)
         {
             _usersFilePath = usersFilePath;
-            File = JsonConvert.DeserializeObject<UsersFile>(System.IO.File.ReadAllText(usersFilePath), JsonSettings) ?? new UsersFile();
+            File = JsonConvert.DeserializeObject<UsersFile>(System.IO.File.ReadAllText(usersFilePath), JsonSettings);
         }
 
         public UsersFile File { get; private set; }
-
-        public List<UserData> Users
-        {
-            get { return File.Users; }
-        }
-
-        public int Port { get; private set; }
 
         /// <summary>
         /// The address to give HttpMessageManager.ServerUrl.
         /// </summary>
         public string Url
         {
-            get { return string.Format("http://127.0.0.1:{0}/", Port); }
+            get { return string.Format("http://127.0.0.1:{0}/", _port); }
         }
 
         /// <summary>
@@ -88,7 +82,7 @@ namespace GameServerStandIn
         public static GameServer Start(int port, string usersFilePath)
         {
             var server = new GameServer(usersFilePath);
-            server.Port = port != 0 ? port : FreePort();
+            server._port = port != 0 ? port : FreePort();
             server._listener = new HttpListener();
             server._listener.Prefixes.Add(server.Url);
             server._listener.Start();
@@ -112,7 +106,7 @@ namespace GameServerStandIn
 
         public UserData FindUser(int userId)
         {
-            return Users.FirstOrDefault(u => u.UserId == userId);
+            return File.Users.FirstOrDefault(u => u.UserId == userId);
         }
 
         /// <summary>
@@ -205,7 +199,7 @@ namespace GameServerStandIn
         private byte[] Dispatch(string messageName, int userId, byte[] requestBytes)
         {
             var handler = GetType().GetMethod("On" + messageName, BindingFlags.Public | BindingFlags.Instance);
-            if (handler == null || handler.GetParameters().Length != 2)
+            if (handler == null)
             {
                 throw new InvalidOperationException("Unknown message " + messageName);
             }

@@ -1,8 +1,4 @@
 // Stand-in for the game's server: login, feedback, rating and client error reports.
-using System;
-using Common.Assets.Scripts.Common;
-using SellaRo.Assets.Scripts.Common;
-using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Common.User;
 

@@ -1,7 +1,6 @@
 // Stand-in for MiniJSON as shipped with VIDE Dialogues (MiniJSON_VIDE.DiagJson), handing on to
 // Newtonsoft.Json. Deserialize gives MiniJSON's shapes: Dictionary<string, object> for objects,
 // List<object> for arrays, long or double for numbers, string, bool or null; null for bad JSON.
-using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -12,11 +11,6 @@ namespace MiniJSON_VIDE
     {
         public static object Deserialize(string json)
         {
-            if (json == null)
-            {
-                return null;
-            }
-
             try
             {
                 return ToPlain(JToken.Parse(json));

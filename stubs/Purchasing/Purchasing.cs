@@ -30,21 +30,12 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     public interface IStoreListener
@@ -63,32 +54,20 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
-    /// <summary>Store-specific product ids; this store uses the plain id.</summary>
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
+    /// <summary>Store-specific product ids; this store uses the plain id, so it keeps none.</summary>
+    public class IDs : IEnumerable
     {
-        private readonly List<KeyValuePair<string, string>> _ids = new List<KeyValuePair<string, string>>();
-
         public void Add(string id, params string[] stores)
         {
-            foreach (var store in stores)
-            {
-                _ids.Add(new KeyValuePair<string, string>(store, id));
-            }
-        }
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
-        {
-            return _ids.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return GetEnumerator();
+            yield break;
         }
     }
 
@@ -110,7 +89,7 @@ namespace UnityEngine.Purchasing
 
     public class ConfigurationBuilder
     {
-        internal readonly List<ProductDefinition> Products = new List<ProductDefinition>();
+        internal readonly List<string> Products = new List<string>();
 
         public static ConfigurationBuilder Instance(StandardPurchasingModule module)
         {
@@ -119,7 +98,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            Products.Add(new ProductDefinition(id, type));
+            Products.Add(id);
             return this;
         }
 
@@ -131,29 +110,19 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public string id { get; private set; }
-        public ProductType type { get; private set; }
-
-        public ProductDefinition(string id, ProductType type)
-        {
-            this.id = id;
-            this.type = type;
-        }
+        public string id { get; internal set; }
     }
 
     public class ProductMetadata
     {
         public string localizedPriceString { get; internal set; }
-        public decimal localizedPrice { get; internal set; }
         public string localizedDescription { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
     }
 
     public class Product
     {
         public ProductDefinition definition { get; internal set; }
         public ProductMetadata metadata { get; internal set; }
-        public bool hasReceipt { get; internal set; }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
     }
@@ -161,11 +130,6 @@ namespace UnityEngine.Purchasing
     public class ProductCollection
     {
         public Product[] all { get; internal set; }
-
-        public Product WithID(string id)
-        {
-            return all.FirstOrDefault(p => p.definition.id == id);
-        }
     }
 
     public class PurchaseEventArgs
@@ -223,60 +187,45 @@ namespace UnityEngine.Purchasing
         private static int _lastTransaction;
 
         private readonly IStoreListener _listener;
-        private readonly HashSet<Product> _pending = new HashSet<Product>();
 
         public ProductCollection products { get; private set; }
 
-        public StandInStoreController(IStoreListener listener, IEnumerable<ProductDefinition> definitions)
+        public StandInStoreController(IStoreListener listener, IEnumerable<string> ids)
         {
             _listener = listener;
             products = new ProductCollection
             {
-                all = definitions.GroupBy(d => d.id).Select(g => CreateProduct(g.First())).ToArray()
+                all = ids.Distinct().Select(CreateProduct).ToArray()
             };
         }
 
-        private static Product CreateProduct(ProductDefinition definition)
+        private static Product CreateProduct(string id)
         {
             Tuple<decimal, string> entry;
-            if (!Catalogue.TryGetValue(definition.id, out entry))
+            if (!Catalogue.TryGetValue(id, out entry))
             {
-                entry = Tuple.Create(0.99m, definition.id);
+                entry = Tuple.Create(0.99m, id);
             }
 
             return new Product
             {
-                definition = definition,
+                definition = new ProductDefinition { id = id },
                 metadata = new ProductMetadata
                 {
-                    localizedPrice = entry.Item1,
                     localizedPriceString = "$" + entry.Item1.ToString("F2", CultureInfo.InvariantCulture),
-                    localizedDescription = entry.Item2,
-                    isoCurrencyCode = "USD"
+                    localizedDescription = entry.Item2
                 }
             };
         }
 
         public void InitiatePurchase(string productId)
         {
-            InitiatePurchase(products.WithID(productId));
-        }
-
-        public void InitiatePurchase(Product product)
-        {
+            var product = products.all.First(p => p.definition.id == productId);
             bool pays = StandardPurchasingModule.TestPaysNextPurchase;
             StandardPurchasingModule.TestPaysNextPurchase = false;
             Answer(_listener, () =>
             {
-                if (product == null || !products.all.Contains(product))
-                {
-                    _listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-                }
-                else if (_pending.Contains(product))
-                {
-                    _listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending);
-                }
-                else if (!pays)
+                if (!pays)
                 {
                     _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                 }
@@ -284,18 +233,14 @@ namespace UnityEngine.Purchasing
                 {
                     product.transactionID = "standin." + (++_lastTransaction);
                     product.receipt = CrossPlatformValidator.MakeReceipt(product.definition.id, product.transactionID);
-                    product.hasReceipt = true;
-                    if (_listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
-                    {
-                        _pending.Add(product);
-                    }
+                    _listener.ProcessPurchase(new PurchaseEventArgs(product));
                 }
             });
         }
 
+        /// <summary>This store keeps no pending purchases to close.</summary>
         public void ConfirmPendingPurchase(Product product)
         {
-            _pending.Remove(product);
         }
 
         /// <summary>Runs the store's answer on the next frame of a MonoBehaviour listener.</summary>

@@ -27,9 +27,7 @@ namespace UnityEngine.Purchasing.Security
 
     public enum GooglePlayPurchaseState
     {
-        Purchased,
-        Cancelled,
-        Refunded
+        Purchased
     }
 
     public class GooglePlayReceipt : IPurchaseReceipt
@@ -96,10 +94,6 @@ namespace UnityEngine.Purchasing.Security
             catch (JsonException e)
             {
                 throw new IAPSecurityException("Malformed receipt: " + e.Message);
-            }
-            catch (ArgumentException)
-            {
-                throw new IAPSecurityException("Malformed receipt");
             }
 
             var json = (string) payload["json"];

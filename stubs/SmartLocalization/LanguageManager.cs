@@ -28,11 +28,6 @@ namespace SmartLocalization
 
         private LanguageManager(string path)
         {
-            if (!File.Exists(path))
-            {
-                return;
-            }
-
             foreach (var line in File.ReadAllLines(path))
             {
                 var separator = line.IndexOf('=');

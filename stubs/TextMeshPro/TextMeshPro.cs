@@ -48,12 +48,5 @@ namespace TMPro
                 text = m_Text;
             }
         }
-
-        public bool isFocused { get; private set; }
-
-        public override void Select()
-        {
-            isFocused = true;
-        }
     }
 }

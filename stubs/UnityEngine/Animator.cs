@@ -24,11 +24,6 @@ namespace UnityEngine
             Parameters[name] = value;
         }
 
-        public void SetBool(string name, bool value)
-        {
-            Parameters[name] = value;
-        }
-
         /// <summary>
         /// Not in Unity: adds an event at normalisedTime (0..1) to the named clip. The clip starts
         /// playing when it has no events yet; it ends once a second has passed and all its events fired.

@@ -19,13 +19,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            var root = original as GameObject ?? (original as Component)?.gameObject;
-            if (root == null)
-            {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                copy.name = original.name;
-                return copy;
-            }
+            var root = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var clone = CopyTree(root, map);
             clone.name = root.name + "(Clone)";
@@ -65,7 +59,6 @@ namespace UnityEngine
             to.localPosition = from.localPosition;
             to.localScale = from.localScale;
             to.localRotation = from.localRotation;
-            to.sizeDelta = from.sizeDelta;
             foreach (var c in original.Components.Skip(1))
             {
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);

@@ -1,15 +1,11 @@
-// Stand-in for the Unity engine (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, AsyncOperation):
+// Stand-in for the Unity engine (UnityEngine.Coroutine, WaitForSeconds, AsyncOperation):
 // coroutines stepped by EngineLoop once a frame; nested IEnumerators run inside their parent.
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float Seconds;
 
@@ -20,7 +16,7 @@ namespace UnityEngine
     }
 
     /// <summary>Something running outside the frame loop; a coroutine that yields it waits until isDone.</summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public virtual bool isDone
         {
@@ -28,7 +24,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour Owner;
         private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();

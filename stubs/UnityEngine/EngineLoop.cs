@@ -188,7 +188,6 @@ namespace UnityEngine
             {
                 return false;
             }
-            input.Select();
             input.text = text;
             return true;
         }
@@ -197,28 +196,6 @@ namespace UnityEngine
         public static void PressKeys(params KeyCode[] keys)
         {
             Input.Press(keys);
-        }
-
-        /// <summary>
-        /// The app going to the background (true) or coming back (false), as the device reports it:
-        /// OnApplicationFocus(false) then OnApplicationPause(true), or OnApplicationPause(false) then
-        /// OnApplicationFocus(true), on every active script.
-        /// </summary>
-        public static void SetApplicationPaused(bool paused)
-        {
-            foreach (var b in Behaviours.Where(b => !b.Destroyed && b.isActiveAndEnabled).ToList())
-            {
-                if (paused)
-                {
-                    Lifecycle.Call(b, "OnApplicationFocus", false);
-                    Lifecycle.Call(b, "OnApplicationPause", true);
-                }
-                else
-                {
-                    Lifecycle.Call(b, "OnApplicationPause", false);
-                    Lifecycle.Call(b, "OnApplicationFocus", true);
-                }
-            }
         }
 
         /// <summary>Makes the OnGUI button with that text return true once. Returns whether the last pass drew it.</summary>

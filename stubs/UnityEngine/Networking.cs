@@ -38,16 +38,16 @@ namespace UnityEngine.Networking
 
     public sealed class UnityWebRequestAsyncOperation : AsyncOperation
     {
+        private readonly UnityWebRequest _request;
+
         internal UnityWebRequestAsyncOperation(UnityWebRequest request)
         {
-            webRequest = request;
+            _request = request;
         }
-
-        public UnityWebRequest webRequest { get; }
 
         public override bool isDone
         {
-            get { return webRequest.isDone; }
+            get { return _request.isDone; }
         }
     }
 
@@ -56,17 +56,16 @@ namespace UnityEngine.Networking
         private static readonly HttpClient Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
         private static readonly List<Task> InFlight = new List<Task>();
         private readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
+        private readonly string _url;
+        private readonly string _method;
         private Task _task;
+        private long _responseCode;
 
         public UnityWebRequest(string url, string method)
         {
-            this.url = url;
-            this.method = method;
+            _url = url;
+            _method = method;
         }
-
-        public string url { get; set; }
-
-        public string method { get; set; }
 
         public UploadHandler uploadHandler { get; set; }
 
@@ -75,15 +74,13 @@ namespace UnityEngine.Networking
         /// <summary>Seconds; 0 waits without end.</summary>
         public int timeout { get; set; }
 
-        public long responseCode { get; private set; }
-
         public string error { get; private set; }
 
         public bool isNetworkError { get; private set; }
 
         public bool isHttpError
         {
-            get { return responseCode >= 400; }
+            get { return _responseCode >= 400; }
         }
 
         public bool isDone
@@ -139,14 +136,11 @@ namespace UnityEngine.Networking
 
         private async Task Send()
         {
-            var message = new HttpRequestMessage(new HttpMethod(method), url);
-            if (uploadHandler != null)
-            {
-                message.Content = new ByteArrayContent(uploadHandler.data ?? new byte[0]);
-            }
+            var message = new HttpRequestMessage(new HttpMethod(_method), _url);
+            message.Content = new ByteArrayContent(uploadHandler.data);
             foreach (var header in _headers)
             {
-                if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value) && message.Content != null)
+                if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value))
                 {
                     message.Content.Headers.Remove(header.Key);
                     message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
@@ -158,14 +152,11 @@ namespace UnityEngine.Networking
                 {
                     var response = await Client.SendAsync(message, cancel.Token).ConfigureAwait(false);
                     var body = await response.Content.ReadAsByteArrayAsync(cancel.Token).ConfigureAwait(false);
-                    if (downloadHandler != null)
+                    downloadHandler.data = body;
+                    _responseCode = (long)response.StatusCode;
+                    if (_responseCode >= 400)
                     {
-                        downloadHandler.data = body;
-                    }
-                    responseCode = (long)response.StatusCode;
-                    if (responseCode >= 400)
-                    {
-                        error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                        error = "HTTP/1.1 " + _responseCode + " " + response.ReasonPhrase;
                     }
                 }
                 catch (OperationCanceledException)

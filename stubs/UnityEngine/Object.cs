@@ -83,11 +83,6 @@ namespace UnityEngine
             return Cloner.Clone(original, null);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Cloner.Clone(original, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Cloner.Clone(original, parent);
@@ -115,10 +110,6 @@ namespace UnityEngine
         /// <summary>A prefab asset: its components get no lifecycle calls.</summary>
         internal bool IsAsset;
         internal bool KeptOnLoad;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, false)
         {
@@ -249,11 +240,6 @@ namespace UnityEngine
             return Owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return Owner.GetComponent(type);
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return Owner.GetComponentInChildren<T>(includeInactive);
@@ -321,14 +307,6 @@ namespace UnityEngine
                 routine.Done = true;
             }
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in EngineLoop.Coroutines.Where(c => c.Owner == (object)this))
-            {
-                c.Done = true;
-            }
-        }
     }
 
     /// <summary>Calls the script messages (Awake, OnEnable, ...) by reflection.</summary>
@@ -353,29 +331,6 @@ namespace UnityEngine
             }
             Methods[(type, method)] = found;
             return found;
-        }
-
-        /// <summary>Calls a one-argument script message (OnApplicationPause(bool) ...) if the script declares it.</summary>
-        internal static void Call(MonoBehaviour mb, string method, object argument)
-        {
-            for (var t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                var m = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == 1);
-                if (m == null)
-                {
-                    continue;
-                }
-                try
-                {
-                    m.Invoke(mb, new[] { argument });
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException);
-                }
-                return;
-            }
         }
 
         internal static bool Has(MonoBehaviour mb, string method)

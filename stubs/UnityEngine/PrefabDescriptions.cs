@@ -39,12 +39,7 @@ namespace UnityEngine
         private static readonly Dictionary<string, GameObject> Assets = new Dictionary<string, GameObject>();
 
         /// <summary>The folder holding the descriptions: Resources/ beside the program.</summary>
-        public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
-
-        public static bool Exists(string path)
-        {
-            return File.Exists(FileOf(path));
-        }
+        private static readonly string Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         /// <summary>The prefab asset of a description (built once; not live), or null when there is none.</summary>
         public static GameObject Load(string path)
@@ -63,11 +58,11 @@ namespace UnityEngine
             return asset;
         }
 
-        /// <summary>A live copy of the described prefab under parent (Awake runs), or null when there is none.</summary>
-        public static GameObject Instantiate(string path, Transform parent = null)
+        /// <summary>A live copy of the described prefab (Awake runs), or null when there is none.</summary>
+        public static GameObject Instantiate(string path)
         {
             var asset = Load(path);
-            return asset == null ? null : Object.Instantiate(asset, parent);
+            return asset == null ? null : Object.Instantiate(asset, null);
         }
 
         /// <summary>
@@ -76,7 +71,7 @@ namespace UnityEngine
         /// blank object named after the class with its unset Unity-object fields filled. The field
         /// values given (as text, like the player's "open ClassName Field=Value") are set before Awake.
         /// </summary>
-        public static Component Create(Type componentType, IDictionary<string, string> fieldValues = null, Transform parent = null)
+        public static Component Create(Type componentType, IDictionary<string, string> fieldValues = null)
         {
             Action<Object> setFields = o =>
             {
@@ -90,18 +85,18 @@ namespace UnityEngine
             var path = PathOf(componentType);
             if (path != null)
             {
-                return (Component)Cloner.Clone(Load(path).GetComponent(componentType), parent, setFields);
+                return (Component)Cloner.Clone(Load(path).GetComponent(componentType), null, setFields);
             }
             var go = new GameObject(componentType.Name, true);
             var c = AddComponentQuiet(go, componentType);
             setFields(c);
             Fill(go, 0, new HashSet<Type>());
-            Cloner.Activate(go, parent);
+            Cloner.Activate(go, null);
             return c;
         }
 
         /// <summary>The path of the first description (in path order) whose root lists the class, or null.</summary>
-        public static string PathOf(Type componentType)
+        private static string PathOf(Type componentType)
         {
             if (!Directory.Exists(Folder))
             {
@@ -118,9 +113,9 @@ namespace UnityEngine
             return null;
         }
 
-        public static T Create<T>(IDictionary<string, string> fieldValues = null, Transform parent = null) where T : Component
+        public static T Create<T>(IDictionary<string, string> fieldValues = null) where T : Component
         {
-            return (T)Create(typeof(T), fieldValues, parent);
+            return (T)Create(typeof(T), fieldValues);
         }
 
         /// <summary>
@@ -436,11 +431,6 @@ namespace UnityEngine
             if (type.IsEnum)
             {
                 return Enum.Parse(type, text, true);
-            }
-            if (type == typeof(Vector2) || type == typeof(Vector3))
-            {
-                var n = text.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).Concat(new[] { 0f, 0f }).ToArray();
-                return type == typeof(Vector2) ? (object)new Vector2(n[0], n[1]) : new Vector3(n[0], n[1], n[2]);
             }
             return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }

@@ -16,16 +16,12 @@ namespace UnityEngine
             return PrefabDescriptions.Load(path);
         }
 
-        /// <summary>A GameObject or a component of the described prefab; a blank sprite or material otherwise.</summary>
+        /// <summary>The described prefab for a GameObject; a blank sprite otherwise.</summary>
         public static T Load<T>(string path) where T : Object
         {
             if (typeof(T) == typeof(GameObject))
             {
                 return (T)(Object)PrefabDescriptions.Load(path);
-            }
-            if (typeof(Component).IsAssignableFrom(typeof(T)))
-            {
-                return PrefabDescriptions.Load(path)?.GetComponent<T>();
             }
             if (!Blanks.TryGetValue((path, typeof(T)), out var blank))
             {

@@ -106,8 +106,6 @@ namespace UnityEngine
     /// <summary>Every GameObject here carries a RectTransform as its transform.</summary>
     public sealed class RectTransform : Transform
     {
-        public Vector2 sizeDelta;
-
         public Vector2 anchoredPosition
         {
             get { return localPosition; }

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public float alpha = 1;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -27,7 +26,7 @@ namespace UnityEngine.UI
             set { m_Interactable = value; }
         }
 
-        public virtual void Select()
+        public void Select()
         {
         }
 
@@ -100,7 +99,7 @@ namespace UnityEngine.UI
 
         /// <summary>
         /// Setting a new value fires onValueChanged. Turning on a toggle of a group turns the group's
-        /// other toggles off; the group's last toggle on stays on unless the group allows switching off.
+        /// other toggles off; the group's last toggle on stays on.
         /// </summary>
         public bool isOn
         {
@@ -111,7 +110,7 @@ namespace UnityEngine.UI
                 {
                     return;
                 }
-                if (!value && group != null && !group.allowSwitchOff)
+                if (!value && group != null)
                 {
                     return;
                 }
@@ -134,8 +133,6 @@ namespace UnityEngine.UI
     /// <summary>Keeps at most one of its toggles on (the toggles name it in their group field).</summary>
     public class ToggleGroup : Behaviour
     {
-        public bool allowSwitchOff;
-
         internal void TurnOffOthers(Toggle on)
         {
             var others = EngineLoop.AllObjects.SelectMany(o => o.GetComponents<Toggle>())

@@ -91,9 +91,6 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
         public float w;
 
         public static Quaternion identity
@@ -158,11 +155,6 @@ namespace UnityEngine
         }
 
         public static int Min(int a, int b)
-        {
-            return Math.Min(a, b);
-        }
-
-        public static float Min(float a, float b)
         {
             return Math.Min(a, b);
         }

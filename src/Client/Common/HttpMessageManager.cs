@@ -4,7 +4,6 @@ using Assets.Scripts.Client.Common.User;
 using Common.Assets.Scripts.Common;
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
-using UnityEngine;
 using UnityEngine.Networking;
 
 namespace Assets.Scripts.Client.Common

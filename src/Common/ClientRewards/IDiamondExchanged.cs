@@ -5,6 +5,5 @@ namespace SellaRo.Assets.Scripts.Common.ClientRewards
     /// </summary>
     public interface IDiamondExchanged
     {
-        int DiamondCost { get; set; }
     }
 }

@@ -213,6 +213,7 @@ namespace Game.Tests.Shop
             });
             var main = OpenShop();
             Assert.Equal("Odin", TextUnder("HeroCardOffer1", "OfferTitle"));
+            Assert.EndsWith(" 500", TextUnder("HeroCardOffer1", "DiamondPrice"));
             Assert.Equal("x30", TextUnder("RareResourceOffer1", "OfferQuantityText"));
             Assert.EndsWith(" 120", TextUnder("RareResourceOffer1", "DiamondPrice"));
             // Not yet available: the countdown shows only the hours part of the time left, and no buying.

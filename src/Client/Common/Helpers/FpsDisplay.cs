@@ -11,10 +11,7 @@ namespace SellaRo.Assets.Scripts.Client.Common.Helpers
 
         private void Update()
         {
-            if (Time.deltaTime > 0)
-            {
-                _fps = 1f / Time.deltaTime;
-            }
+            _fps = 1f / Time.deltaTime;
         }
 
         private void OnGUI()

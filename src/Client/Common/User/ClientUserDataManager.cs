@@ -9,7 +9,7 @@ namespace Assets.Scripts.Client.Common.User
     /// <summary>
     /// Holds the logged-in user's data on the client, applies rewards to it and tells the screens
     /// when the inventory or the heroes changed. Hero cards obtained in this session are flagged
-    /// as new until the flag is cleared.
+    /// as new.
     /// </summary>
     public class ClientUserDataManager
     {
@@ -52,10 +52,6 @@ namespace Assets.Scripts.Client.Common.User
             if (isNew)
             {
                 _newHeroCards.Add(occupationName);
-            }
-            else
-            {
-                _newHeroCards.Remove(occupationName);
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Client.Common;
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Common.User;

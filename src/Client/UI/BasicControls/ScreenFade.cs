@@ -48,15 +48,9 @@ namespace Scripts.Client.UI.BasicControls
             }
 
             var rectTransform = GetComponent<RectTransform>();
-            var endPosition = rectTransform != null ? rectTransform.anchoredPosition : Vector2.zero;
+            var endPosition = rectTransform.anchoredPosition;
             var startPosition = fromTop ? endPosition + new Vector2(0, FromTopOffset) : endPosition;
-            yield return Fade(0f, 1f, t =>
-            {
-                if (rectTransform != null)
-                {
-                    rectTransform.anchoredPosition = Vector2.Lerp(startPosition, endPosition, t);
-                }
-            });
+            yield return Fade(0f, 1f, t => rectTransform.anchoredPosition = Vector2.Lerp(startPosition, endPosition, t));
         }
 
         public IEnumerator Fadeout(FadeoutTypes fadeoutType)

@@ -28,7 +28,7 @@ namespace Scripts.Client.UI.BasicControls
         private readonly Dictionary<ScreenLogic, ScreenLogic> _hiddenBelow = new Dictionary<ScreenLogic, ScreenLogic>();
 
         /// <summary>
-        /// The stack of the running game; made on first use when no scene object holds one.
+        /// The stack of the current scene, which goes with a scene load; made on first use.
         /// </summary>
         public static ScreenStack Instance
         {
@@ -51,7 +51,6 @@ namespace Scripts.Client.UI.BasicControls
             }
 
             _instance = this;
-            DontDestroyOnLoad(gameObject);
         }
 
         /// <summary>

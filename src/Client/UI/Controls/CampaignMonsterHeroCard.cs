@@ -7,21 +7,15 @@ using UnityEngine;
 namespace SellaRo.Assets.Scripts.Client.UI.Controls
 {
     /// <summary>
-    /// A monster of a level on the level details screens: name, level, tier and a boss mark.
+    /// A monster of a level on the level details screens, by name.
     /// </summary>
     public class CampaignMonsterHeroCard : MonoBehaviour
     {
         public TMP_Text NameText;
-        public TMP_Text LevelText;
-        public TMP_Text TierText;
-        public GameObject BossIcon;
 
         public void SetMonsterData(LevelMonsterData monsterData)
         {
             NameText.text = LanguageManager.Instance.GetTextValue(HeroFactory.Instance.GetHeroOccupation(monsterData.OccupationName).ClientDisplayName);
-            LevelText.text = string.Format("{0} {1}", LanguageManager.Instance.GetTextValue("UI.Common.Level"), monsterData.HeroLevel);
-            TierText.text = monsterData.Tier.ToString();
-            BossIcon.SetActive(monsterData.IsBoss);
         }
     }
 }

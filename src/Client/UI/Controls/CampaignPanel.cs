@@ -1,8 +1,6 @@
 using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
-using SmartLocalization;
-using TMPro;
 using UnityEngine.UI;
 using static Common.Assets.Scripts.Common.GlobalCommon;
 
@@ -26,15 +24,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         public static int PlayedLevelOrder;
 
         public Button ButtonCurrentLevel;
-        public TMP_Text CurrentLevelText;
         public Button ButtonDailyRift;
 
         private void Start()
         {
             ButtonCurrentLevel.onClick.AddListener(OnCurrentLevelClicked);
             ButtonDailyRift.onClick.AddListener(OnDailyRiftClicked);
-            var campaign = ClientUserDataManager.Instance.UserData.Campaign;
-            CurrentLevelText.text = string.Format("{0} {1}-{2}", LanguageManager.Instance.GetTextValue("UI.Common.Level"), 1 + (int)campaign.Race, campaign.LevelOrder);
         }
 
         public override void GettingFocus()

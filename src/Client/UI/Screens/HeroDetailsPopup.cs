@@ -1,6 +1,3 @@
-using System.Linq;
-using Common.Assets.Scripts.Common;
-using Scripts.Client.Common;
 using Scripts.Client.GamePlay.Hero;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Common.User;
@@ -12,15 +9,13 @@ using UnityEngine.UI;
 namespace Assets.Scripts.Client.UI.Screens
 {
     /// <summary>
-    /// Shows the hero it is given: name, level, tier and portrait. An undiscovered hero gets the
+    /// Shows the hero it is given: name and level. An undiscovered hero gets the
     /// undiscovered overlay unless HideUndiscoveredOverlay is set.
     /// </summary>
     public class HeroDetailsPopup : ScreenLogic
     {
         public TMP_Text HeroName;
         public TMP_Text HeroLevel;
-        public TMP_Text HeroTierText;
-        public Image HeroPortrait;
         public GameObject UndiscoveredOverlay;
         public Button ButtonClose;
 
@@ -39,11 +34,6 @@ namespace Assets.Scripts.Client.UI.Screens
             var heroOccupation = HeroFactory.Instance.GetHeroOccupation(HeroData.OccupationName);
             HeroName.text = LanguageManager.Instance.GetTextValue(heroOccupation.ClientDisplayName);
             HeroLevel.text = string.Format("Lv. {0}", HeroData.HeroLevel);
-            HeroTierText.text = HeroData.Tier.ToString();
-
-            var portraitName = heroOccupation.PortriatSpritePath.Split('/').Last();
-            var characterSprite = ResourceManager.LoadAsset<Sprite>("HeroesAndMonsters", portraitName);
-            HeroPortrait.sprite = characterSprite ?? ResourceManager.LoadAsset<Sprite>("UICommon", "Textures/RandomHero");
 
             UndiscoveredOverlay.SetActive(Undiscovered && !HideUndiscoveredOverlay);
         }

@@ -16,8 +16,6 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.CampaignFightEndRewards
         public TMP_Text QuantityText;
 
         private int _quantity;
-        private string _sortingLayerName;
-        private int _sortingOrder;
 
         public void SetReward(ClientRewardBase reward)
         {
@@ -35,12 +33,11 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.CampaignFightEndRewards
         }
 
         /// <summary>
-        /// The screen's sorting layer, so the reward draws above the screen it sits on.
+        /// The screen's sorting layer, so the reward draws above the screen it sits on. Nothing is
+        /// drawn here, so it is not kept.
         /// </summary>
         public void SetSortingLayer(string sortingLayerName, int sortingOrder)
         {
-            _sortingLayerName = sortingLayerName;
-            _sortingOrder = sortingOrder;
         }
     }
 }

@@ -19,7 +19,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus
         public void Setup(DailyBonusType bonusType, int quantity)
         {
             NameText.text = GetName(bonusType);
-            QuantityText.text = "x" + quantity;
+            // The campaign details screen passes 0 to show the reward kind without a count.
+            QuantityText.text = quantity > 0 ? "x" + quantity : string.Empty;
         }
 
         public void Setup(UserPendingRewardData reward)

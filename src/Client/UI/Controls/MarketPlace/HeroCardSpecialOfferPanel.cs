@@ -152,7 +152,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.MarketPlace
 
         /// <summary>
         /// Runs every frame. Before AvailableFrom the price label shows a countdown; from then on
-        /// it shows a diamond sprite and the number 3.
+        /// it shows a diamond sprite and the offer's price.
         /// </summary>
         private void Update()
         {
@@ -168,7 +168,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.MarketPlace
 
             if (offerAvailable)
             {
-                DiamondPrice.text = string.Format("{0} {1}", InlineSpritesHelper.SetSizeAndVerticalOffset(InlineSpritesHelper.GetSpriteTag(InlineSpritesHelper.SpriteTag.Diamond), 150, -.15f), 3);
+                DiamondPrice.text = string.Format("{0} {1}", InlineSpritesHelper.SetSizeAndVerticalOffset(InlineSpritesHelper.GetSpriteTag(InlineSpritesHelper.SpriteTag.Diamond), 150, -.15f), _userSpecialOfferData.Price);
             }
             else
             {
