@@ -16,8 +16,8 @@ using UnityEngine.SceneManagement;
 namespace SellaRo.Assets.Scripts.Client
 {
     /// <summary>
-    /// The title scene's script: creates the kept managers, feeds the log into the debug log (errors
-    /// are also reported to the server), logs the user in and shows MainScreen with the user's data.
+    /// The title scene's script: creates the kept managers, logs the user in and shows MainScreen
+    /// with the user's data.
     /// The other managers (heroes, configs, tutorials, dialogue, sound) make themselves on first use.
     /// </summary>
     public class GameStart : MonoBehaviour
@@ -38,7 +38,6 @@ namespace SellaRo.Assets.Scripts.Client
         {
             DontDestroyOnLoad(gameObject);
             Keep(new GameObject("InGameDebugManager")).AddComponent<InGameDebugManager>();
-            Application.logMessageReceived += OnLogMessageReceived;
             SceneManager.sceneLoaded += OnSceneLoaded;
 
             var stats = Keep(new GameObject("PlayerStatsManager"));
@@ -56,7 +55,6 @@ namespace SellaRo.Assets.Scripts.Client
 
         private void OnDestroy()
         {
-            Application.logMessageReceived -= OnLogMessageReceived;
             SceneManager.sceneLoaded -= OnSceneLoaded;
         }
 
@@ -105,15 +103,6 @@ namespace SellaRo.Assets.Scripts.Client
         private void OnLoginFailed(string error)
         {
             ScreenStack.Instance.PopupNoCloseButton("Could not log in: " + error, "Retry", Login);
-        }
-
-        private static void OnLogMessageReceived(string condition, string stackTrace, LogType type)
-        {
-            InGameDebugManager.Instance.Append(type == LogType.Log ? condition : type + ": " + condition);
-            if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
-            {
-                InGameDebugManager.Instance.ReportError(condition, stackTrace, type);
-            }
         }
     }
 }

@@ -52,6 +52,29 @@ namespace SellaRo.Assets.Scripts.Common
             DontDestroyOnLoad(gameObject);
         }
 
+        private void OnEnable()
+        {
+            Application.logMessageReceived += HandleLog;
+        }
+
+        private void OnDisable()
+        {
+            Application.logMessageReceived -= HandleLog;
+        }
+
+        /// <summary>
+        /// Every log line goes to the debug log; errors are reported while the allowance lasts.
+        /// </summary>
+        private void HandleLog(string logString, string stackTrace, LogType type)
+        {
+            Append(type == LogType.Log ? logString : type + ": " + logString);
+            if (type != LogType.Log && type != LogType.Warning && _allowSendErrorCount > 0)
+            {
+                _allowSendErrorCount--;
+                ReportError(logString, stackTrace, type);
+            }
+        }
+
         private void Update()
         {
             _time += Time.deltaTime;

@@ -30,10 +30,18 @@ namespace Game.Tests.Start
             manager.ClearAll();
             Assert.Equal("", manager.GetMessages());
 
-            // Errors reach the server with the user's id.
-            Debug.LogError("boom");
+            // Errors reach the server with the user's id, three a minute.
+            for (var i = 0; i < 4; i++)
+            {
+                Debug.LogError("boom" + i);
+            }
             EngineLoop.RunUntilIdle();
-            Assert.Contains(Server.Lines, l => l.Contains("user 1001 reports Error: boom"));
+            Assert.Contains(Server.Lines, l => l.Contains("user 1001 reports Error: boom2"));
+            Assert.DoesNotContain(Server.Lines, l => l.Contains("boom3"));
+            EngineLoop.RunFor(61);
+            Debug.LogError("boom4");
+            EngineLoop.RunUntilIdle();
+            Assert.Contains(Server.Lines, l => l.Contains("boom4"));
 
             // Ctrl+D hides the entry button and shows it again.
             EngineLoop.RunFrame();
