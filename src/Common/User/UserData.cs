@@ -55,12 +55,16 @@ namespace SellaRo.Assets.Scripts.Common.User
         }
 
         /// <summary>
-        /// Replaces the inventory hero of the same occupation.
+        /// Replaces the inventory hero of the same occupation. The stored hero itself, changed in
+        /// place, is left where it is, so a loop over the list can go on.
         /// </summary>
         public void UpdateHero(UserHeroData heroData)
         {
             var index = InventoryHeroes.FindIndex(h => h.OccupationName == heroData.OccupationName);
-            InventoryHeroes[index] = heroData;
+            if (InventoryHeroes[index] != heroData)
+            {
+                InventoryHeroes[index] = heroData;
+            }
         }
 
         /// <summary>

@@ -198,6 +198,30 @@ namespace Game.Tests.Campaign
             Assert.True(Output.IndexOf("Tutorial: TutorialHeroLevelUp_GoToInventory", StringComparison.Ordinal) > dialogue);
         }
 
+        [Fact]
+        public void J4_WinningLevel1_4MovesTheCampaignTo1_5WhoseDetailsShowItAndFight()
+        {
+            SampleUser.Campaign.LevelOrder = 4;
+            StartGame();
+            Assert.True(EngineLoop.Click(JoinAndWin(CampaignRace.Area1, 4).HomeButton.name));
+            RunTransition();
+            Assert.Equal(5, Client.Campaign.LevelOrder);
+
+            var details = Open<CampaignLevelDetailsScreen>(p => p.ButtonCurrentLevel.onClick.Invoke());
+            Assert.Equal("Level 1-5", details.Title.text);
+            Assert.Equal(new[] { "Goblin" }, CardNames(details.MonstersParent));
+            Assert.Equal("Gold", details.RewardsParent.GetComponentInChildren<DailyBonusItem>().NameText.text);
+            Assert.False(details.InfoPanel.activeSelf);
+
+            details.ButtonFight.onClick.Invoke();
+            RunTransition();
+            Assert.Contains("Scene loaded: Level_1_5", Output);
+        }
+
+        /// <summary>
+        /// A win on the user's current level, then Home: MainScreen picks the follow-up of the level
+        /// just won. After the last level of Area4 the campaign panel still opens 4-20.
+        /// </summary>
         [Theory]
         [InlineData(CampaignRace.Area1, 4, typeof(RateAppPopup))]
         [InlineData(CampaignRace.Area1, 11, typeof(NewPlayerBundlePurchaseScreen))]
@@ -205,21 +229,20 @@ namespace Game.Tests.Campaign
         [InlineData(CampaignRace.Area4, 20, typeof(AllLevelsFinishedPopup))]
         public void J3_MainScreenPicksTheFollowUpOfTheLevelJustWon(CampaignRace race, int levelOrder, Type followUp)
         {
-            CampaignRace nextRace;
-            int nextLevelOrder;
-            Assets.Scripts.Client.GamePlay.Configs.GamePlayConfigManager.Instance.ProceedToNextLevel(race, levelOrder, out nextRace, out nextLevelOrder);
-            SampleUser.Campaign.Race = nextRace;
-            SampleUser.Campaign.LevelOrder = nextLevelOrder;
+            SampleUser.Campaign.Race = race;
+            SampleUser.Campaign.LevelOrder = levelOrder;
             SampleUser.CreatedTime = DateTime.UtcNow;
-            GamePlayContext.WonPreviousFight = true;
-            GamePlayContext.CampaignProgressChangedAfterPreviousFight = true;
-            GamePlayContext.CurrentFightRace = race;
-            GamePlayContext.CurrentFightLevelOrder = levelOrder;
-
             StartGame();
+
+            Assert.True(EngineLoop.Click(JoinAndWin(race, levelOrder).HomeButton.name));
+            RunTransition();
             EngineLoop.RunUntilIdle();
 
             Assert.Contains(EngineLoop.AllObjects, o => o.GetComponent(followUp) != null);
+            if (race == CampaignRace.Area4)
+            {
+                Assert.Equal("Level 4-20", Open<CampaignLevelDetailsScreen>(p => p.ButtonCurrentLevel.onClick.Invoke()).Title.text);
+            }
         }
 
         [Theory]
@@ -286,19 +309,59 @@ namespace Game.Tests.Campaign
             }
         }
 
+        /// <summary>
+        /// Level 2 raises every Original-tier hero a tier; levels 3 and 6 put the joining hero into
+        /// the first free back-row slot (slot 0 holds Isabel). Each fight end shows its rewards, then
+        /// Home.
+        /// </summary>
         [Theory]
+        [InlineData(2, null)]
         [InlineData(3, "Player Hero Yi")]
         [InlineData(6, "Player Hero Nicole")]
-        public void J6_Event1FightEndPutsTheJoiningHeroIntoTheFirstFreeBackRowSlot(int levelOrder, string hero)
+        public void J6_Event1FightEndAutoEquipsTheHeroes(int levelOrder, string hero)
         {
             SampleUser.Campaign.Race = CampaignRace.Event1;
             SampleUser.Campaign.LevelOrder = levelOrder;
+            SampleUser.InventoryHeroes[2].Tier = HeroTier.Original;
             StartGame();
 
-            JoinAndWin(CampaignRace.Event1, levelOrder);
+            var end = JoinAndWin(CampaignRace.Event1, levelOrder);
 
-            // Slot 0 holds Isabel.
-            Assert.Equal(hero, Client.Set1BackRowHeroes[1].OccupationName);
+            Assert.Equal(end.FightEndResponse.Rewards.Count + 1, end.GetComponentsInChildren<CampaignFightEndReward>().Length);
+            Assert.True(end.HomeButton.gameObject.activeSelf);
+            if (hero == null)
+            {
+                Assert.Equal(HeroTier.Common, Client.InventoryHeroes[2].Tier);
+            }
+            else
+            {
+                Assert.Equal(hero, Client.Set1BackRowHeroes[1].OccupationName);
+            }
+        }
+
+        [Fact]
+        public void FightEndCardsShowTheRewardsNamesAndNoQuantityWhereThereIsNone()
+        {
+            GamePlayContext.CurrentFightRace = CampaignRace.Area1;
+            GamePlayContext.CurrentFightLevelOrder = 1;
+            var response = new Common.Assets.Scripts.Common.HttpMessages.ReportCampaignFightEndMessage.ResponseData
+            {
+                Rewards = new List<SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase>
+                {
+                    new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardGold { Quantity = 10 },
+                    new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardElementShard { Element = GemElement.Earth, Quantity = 2 },
+                    new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardHeroCard { Quantity = 1, IsNew = true, HeroData = new UserHeroData { OccupationName = "Player Hero Odin", Tier = HeroTier.Original } },
+                    new PurchasedItemAdRemover(),
+                },
+                CampaignData = Client.Campaign,
+            };
+            ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<CampaignFightEndScreen>(
+                "Screens/CampaignFightEndScreen/Screen", s => s.FightEndResponse = response));
+            EngineLoop.RunUntilIdle();
+            EngineLoop.RunFor(15f);
+
+            var cards = ScreenStack.Instance.GetScreen<CampaignFightEndScreen>().RewardsAnchorList4.Select(a => a.GetComponentInChildren<CampaignFightEndReward>());
+            Assert.Equal(new[] { "Gold x10", "Earth Shard x2", "Odin x1", "One Ad Remover " }, cards.Select(c => c.NameText.text + " " + c.QuantityText.text));
         }
 
         [Fact]

@@ -81,21 +81,15 @@ namespace Assets.Scripts.Client.GamePlay.Configs
 
         /// <summary>
         /// The level that follows race/levelOrder: the next level of the same race, or level 1 of
-        /// the next race after the last level. The last level of Area4 has no successor and
-        /// stays where it is.
+        /// the next race after the last level. After the last level of Area4 the campaign stands
+        /// one past it, all levels finished; the campaign panel still opens the last level.
         /// </summary>
         public void ProceedToNextLevel(CampaignRace race, int levelOrder, out CampaignRace nextRace, out int nextLevelOrder)
         {
             nextRace = race;
             nextLevelOrder = levelOrder + 1;
-            if (levelOrder < LevelsPerArea)
+            if (levelOrder < LevelsPerArea || race == CampaignRace.Area4)
                 return;
-
-            if (race == CampaignRace.Area4)
-            {
-                nextLevelOrder = levelOrder;
-                return;
-            }
 
             nextRace = race + 1;
             nextLevelOrder = 1;

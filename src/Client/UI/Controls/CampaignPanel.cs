@@ -1,4 +1,5 @@
 using Assets.Scripts.Client.Common.User;
+using Assets.Scripts.Client.GamePlay.Configs;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using UnityEngine.UI;
@@ -46,7 +47,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<CampaignLevelDetailsScreen>("Screens/CampaignLevelDetailsScreen/Screen", screen =>
             {
                 screen.Race = campaign.Race;
-                screen.LevelOrder = campaign.LevelOrder;
+                // A campaign past the last level (all finished) opens the last level.
+                screen.LevelOrder = System.Math.Min(campaign.LevelOrder, GamePlayConfigManager.LevelsPerArea);
             }, ScreenFade.FadeinTypes.ClassicPopup, true));
         }
 

@@ -1,13 +1,16 @@
+using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
+using Scripts.Client.GamePlay.Hero;
+using SmartLocalization;
 using TMPro;
 using UnityEngine;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Controls.CampaignFightEndRewards
 {
     /// <summary>
-    /// One granted reward on the fight-end and purchase-success screens: its kind and quantity,
-    /// played in by RewardAnimator. Merge adds a later reward of the same kind to the shown
-    /// quantity.
+    /// One granted reward on the fight-end and purchase-success screens: its name (a hero's display
+    /// name, DailyBonusItem's name, or else the reward as it prints itself) and quantity, played in
+    /// by RewardAnimator. Merge adds a later reward of the same kind to the shown quantity.
     /// </summary>
     public class CampaignFightEndReward : MonoBehaviour
     {
@@ -20,7 +23,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.CampaignFightEndRewards
         public void SetReward(ClientRewardBase reward)
         {
             var heroCard = reward as ClientRewardHeroCard;
-            NameText.text = heroCard != null ? heroCard.HeroData.OccupationName : reward.GetRewardType().ToString();
+            var rewardType = reward.GetRewardType();
+            NameText.text = heroCard != null
+                ? LanguageManager.Instance.GetTextValue(HeroFactory.Instance.GetHeroOccupation(heroCard.HeroData.OccupationName).ClientDisplayName)
+                : rewardType <= ClientRewardBase.RewardType.HeroCard ? DailyBonusItem.GetName(rewardType) : reward.ToString();
             _quantity = 0;
             Merge(reward);
         }
@@ -29,7 +35,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.CampaignFightEndRewards
         {
             var atomReward = reward as IAtomReward;
             _quantity += atomReward != null ? atomReward.TheQuantity : 0;
-            QuantityText.text = "x" + _quantity;
+            QuantityText.text = _quantity > 0 ? "x" + _quantity : string.Empty;
         }
 
         /// <summary>

@@ -28,6 +28,14 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus
             Setup(GetBonusType(reward.RewardType), reward.RewardQuantity);
         }
 
+        /// <summary>
+        /// The name a reward card shows for a reward type from Gold to HeroCard.
+        /// </summary>
+        public static string GetName(ClientRewardBase.RewardType rewardType)
+        {
+            return GetName(GetBonusType(rewardType));
+        }
+
         private static DailyBonusType GetBonusType(ClientRewardBase.RewardType rewardType)
         {
             switch (rewardType)
