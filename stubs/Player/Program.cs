@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using TMPro;
@@ -14,7 +15,7 @@ namespace Player
 {
     public static class Program
     {
-        private const string Help = "Commands: show | click NAME | toggle NAME | type NAME TEXT | key KEY[+KEY] | open ClassName [Field=Value ...] | wait SECONDS | quit";
+        private const string Help = "Commands: show | click NAME | toggle NAME | type NAME TEXT | key KEY[+KEY] | open ClassName [Field=Value ...] [Method=\"a,b\"] | wait SECONDS | quit";
 
         public static int Main(string[] args)
         {
@@ -115,15 +116,45 @@ namespace Player
             }
         }
 
-        /// <summary>Field=Value pairs; a value with spaces goes in double quotes: Title="Two words".</summary>
+        /// <summary>
+        /// Field=Value pairs; a value with spaces goes in double quotes: Title="Two words". A public
+        /// method named in place of a field (Setup="1,Odin,true") is called before the first frame, as
+        /// its caller outside this code would call it before Start.
+        /// </summary>
         private static void Open(string className, string fieldValues)
         {
+            var type = PrefabDescriptions.FindType(className);
             var values = new Dictionary<string, string>();
+            var calls = new Dictionary<MethodInfo, string>();
             foreach (Match m in Regex.Matches(fieldValues, "(\\w+)=(?:\"([^\"]*)\"|(\\S+))"))
             {
-                values[m.Groups[1].Value] = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value;
+                var value = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value;
+                var method = type.GetMethods().FirstOrDefault(x => x.Name == m.Groups[1].Value);
+                if (method != null)
+                {
+                    calls[method] = value;
+                }
+                else
+                {
+                    values[m.Groups[1].Value] = value;
+                }
             }
-            PrefabDescriptions.Create(PrefabDescriptions.FindType(className), values);
+            var component = PrefabDescriptions.Create(type, values);
+            foreach (var call in calls)
+            {
+                call.Key.Invoke(component, Arguments(call.Key.GetParameters(), call.Value));
+            }
+        }
+
+        /// <summary>
+        /// The value split at commas and converted to the parameter types in order; a delegate
+        /// parameter gets null, and a lone string parameter takes the whole value.
+        /// </summary>
+        private static object[] Arguments(ParameterInfo[] parameters, string value)
+        {
+            var parts = new Queue<string>(parameters.Length == 1 && parameters[0].ParameterType == typeof(string) ? new[] { value } : value.Split(','));
+            return parameters.Select(p => typeof(Delegate).IsAssignableFrom(p.ParameterType) ? null
+                : PrefabDescriptions.ConvertText(parts.Dequeue().Trim(), p.ParameterType)).ToArray();
         }
 
         /// <summary>The active objects, indented by depth, with their texts and widgets; then the OnGUI drawing.</summary>

@@ -422,7 +422,8 @@ namespace UnityEngine
             return c;
         }
 
-        private static object ConvertText(string text, Type type)
+        /// <summary>A value given as text, converted to the type: a string as it is, an enum by name, a number or bool.</summary>
+        public static object ConvertText(string text, Type type)
         {
             if (type == typeof(string))
             {

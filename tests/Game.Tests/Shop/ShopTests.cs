@@ -82,6 +82,24 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
+        public void EachBundleTileButtonOpensItsOwnPurchaseScreen()
+        {
+            OpenShop();
+            foreach (var (button, screen) in new[]
+            {
+                ("ButtonAdRemovalBundle", "AdRemovalBundlePurchaseScreen"),
+                ("ButtonDoubleStaminaBundle", "DoubleStaminaBundlePurchaseScreen"),
+                // AdPlusStaminaBundlePurchaseScreen is internal to the game.
+                ("ButtonAdPlusStaminaBundle", "AdPlusStaminaBundlePurchaseScreen"),
+            })
+            {
+                Assert.True(EngineLoop.Click(button));
+                EngineLoop.RunUntilIdle();
+                Assert.Single(EngineLoop.AllObjects, o => o.GetComponent<ScreenLogic>()?.GetType().Name == screen);
+            }
+        }
+
+        [Fact]
         public void GetPriceReadsTheNumberAfterTheCurrencyPrefix()
         {
             Assert.Equal(-1, MarketPlaceCommon.GetFirstDigitIndex("Free"));
@@ -252,7 +270,7 @@ namespace Game.Tests.Shop
 
         private static void BuyPaidDoubleStaminaBundle(MainScreen main)
         {
-            Assert.True(main.GetSubPanel<OnlineShopPanel>(2).DoubleStaminaBundlePanel.WholeAreaButton.Click());
+            Assert.True(EngineLoop.Click("ButtonDoubleStaminaBundle"));
             EngineLoop.RunUntilIdle();
             StandardPurchasingModule.TestPaysNextPurchase = true;
             Assert.True(EngineLoop.Click("_buttonBuy"));

@@ -34,17 +34,19 @@ namespace Game.Tests.Start
             }
 
             var shop = main.GetSubPanel<OnlineShopPanel>(2);
-            Assert.True(EngineLoop.Click("ButtonGetMoreDiamond"));
-            EngineLoop.RunUntilIdle();
-            Assert.Equal(2, FocusedPanel(main));
-            Assert.True(shop.DiamondPackToggle.isOn);
-
-            EngineLoop.Toggle(main.NavigationButtons[0].name);
-            EngineLoop.RunUntilIdle();
             Assert.True(EngineLoop.Click("ButtonGetMoreGold"));
             EngineLoop.RunUntilIdle();
             Assert.Equal(2, FocusedPanel(main));
             Assert.True(shop.ResourcesToggle.isOn);
+
+            EngineLoop.Toggle(main.NavigationButtons[0].name);
+            EngineLoop.RunUntilIdle();
+            Assert.True(EngineLoop.Click("ButtonGetMoreDiamond"));
+            EngineLoop.RunUntilIdle();
+            Assert.Equal(2, FocusedPanel(main));
+            // The two shop tabs share a group: one on at a time.
+            Assert.True(shop.DiamondPackToggle.isOn);
+            Assert.False(shop.ResourcesToggle.isOn);
         }
 
         [Fact]

@@ -28,6 +28,9 @@ namespace Game.Tests.Start
             Assert.True(main.LeaderboardNoticeIcon.activeSelf);
             Assert.True(main.HeroCardNoticeIcon.activeSelf);
             Assert.Equal("2", main.HeroCardNoticeNumber.text);
+            ClientUserDataManager.Instance.UserData.InventoryHeroes.Clear();
+            main.OnUserHeroDataRefreshed();
+            Assert.False(main.HeroCardNoticeNumber.gameObject.activeInHierarchy);
             Assert.True(App42ClientManager.Instance.UserAuthenticated);
             Assert.Equal(SampleUserId, UnityPurchaser.UserId);
             Assert.NotNull(UnityPurchaser.Instance);

@@ -79,9 +79,17 @@ namespace Game.Tests.Ui
             Assert.NotNull(manager.LastGameStats);
             Assert.False(first.GetComponent<FpsDisplay>().enabled);
 
-            manager.SetShowFps(true);
+            // The debug screen's switch shows the preference, writes it and turns the display on and off.
+            PrefabDescriptions.Instantiate("Screens/InGameDebugScreen/Screen");
+            EngineLoop.RunUntilIdle();
+            Assert.False(EngineLoop.Find<Toggle>("ToggleShowFps").isOn);
+            Assert.True(EngineLoop.Toggle("ToggleShowFps"));
             EngineLoop.RunFrame();
             Assert.Contains(EngineLoop.GuiLabels, l => l.StartsWith("FPS"));
+            Assert.True(InGameDebugPanel.GetIsShowFps());
+            Assert.True(EngineLoop.Toggle("ToggleShowFps"));
+            EngineLoop.RunFrame();
+            Assert.DoesNotContain(EngineLoop.GuiLabels, l => l.StartsWith("FPS"));
 
             var second = new GameObject("Stats2");
             second.AddComponent<FpsDisplay>();
