@@ -10,7 +10,6 @@ namespace Multiplayer { }
 namespace SellaRo.Assets.Scripts.Client.Common.Security { }
 namespace SellaRo.Assets.Scripts.Client.Common.User { }
 namespace SellaRo.Assets.Scripts.Client.UI.Controls.UserHome { }
-namespace com.shephertz.app42.paas.sdk.csharp.reward { }
 namespace Assets.Scripts.Client.Common.Audio { }
 namespace Assets.Scripts.Client.Common.Facebook { }
 namespace Assets.Scripts.Client.Common.Inventory { }
@@ -24,5 +23,4 @@ namespace Assets.Scripts.Client.Common.Http { }
 namespace SellaRo.Assets.Scripts.Client.GamePlay.Player { }
 namespace Assets.Scripts.Client.Common.Localisations { }
 namespace Assets.Scripts.Client.GamePlay.Avatar { }
-namespace Facebook.Unity { }
 namespace SellaRo.Assets.Scripts.Common.Hero { }

@@ -45,3 +45,12 @@ namespace com.shephertz.app42.paas.sdk.csharp
         }
     }
 }
+
+// The SDK's reward service: the game imports its namespace and uses nothing of it. A namespace
+// reaches another assembly only with a type in it.
+namespace com.shephertz.app42.paas.sdk.csharp.reward
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

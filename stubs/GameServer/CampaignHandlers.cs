@@ -252,24 +252,11 @@ namespace GameServerStandIn
         /// </summary>
         private ClientRewardBase LootReward(UserData user, LootDropItemData loot, int count, CampaignRace race)
         {
-            switch (loot.LootType)
+            // The resource loot types carry the reward types' names.
+            ClientRewardBase.RewardType rewardType;
+            if (Enum.TryParse(loot.LootType.ToString(), out rewardType))
             {
-                case LootDropType.Gold:
-                    return new ClientRewardGold { Quantity = count };
-                case LootDropType.Diamond:
-                    return new ClientRewardDiamond { Quantity = count };
-                case LootDropType.Mythril:
-                    return new ClientRewardMythril { Quantity = (short)count };
-                case LootDropType.ElementShardGold:
-                    return new ClientRewardElementShard { Element = GemElement.Gold, Quantity = (short)count };
-                case LootDropType.ElementShardWood:
-                    return new ClientRewardElementShard { Element = GemElement.Wood, Quantity = (short)count };
-                case LootDropType.ElementShardWater:
-                    return new ClientRewardElementShard { Element = GemElement.Water, Quantity = (short)count };
-                case LootDropType.ElementShardFire:
-                    return new ClientRewardElementShard { Element = GemElement.Fire, Quantity = (short)count };
-                case LootDropType.ElementShardEarth:
-                    return new ClientRewardElementShard { Element = GemElement.Earth, Quantity = (short)count };
+                return ResourceReward(rewardType, count);
             }
 
             // Hero cards drop from the heroes found in an area; RandomAreaHeroCard only from this
@@ -322,6 +309,32 @@ namespace GameServerStandIn
                         CardCount = count,
                     },
             };
+        }
+
+        /// <summary>
+        /// The reward of a resource type (gold, diamonds, Mythril or a shard) in that quantity, or
+        /// null for any other type.
+        /// </summary>
+        private static ClientRewardBase ResourceReward(ClientRewardBase.RewardType rewardType, int quantity)
+        {
+            switch (rewardType)
+            {
+                case ClientRewardBase.RewardType.Gold:
+                    return new ClientRewardGold { Quantity = quantity };
+                case ClientRewardBase.RewardType.Diamond:
+                    return new ClientRewardDiamond { Quantity = quantity };
+                case ClientRewardBase.RewardType.Mythril:
+                    return new ClientRewardMythril { Quantity = (short)quantity };
+                case ClientRewardBase.RewardType.ElementShardGold:
+                case ClientRewardBase.RewardType.ElementShardWood:
+                case ClientRewardBase.RewardType.ElementShardWater:
+                case ClientRewardBase.RewardType.ElementShardFire:
+                case ClientRewardBase.RewardType.ElementShardEarth:
+                    // The shard types follow the elements' order from Gold on.
+                    return new ClientRewardElementShard { Element = GemElement.Gold + (rewardType - ClientRewardBase.RewardType.ElementShardGold), Quantity = (short)quantity };
+                default:
+                    return null;
+            }
         }
 
         private static byte[] RewardBytes(ClientRewardBase reward)

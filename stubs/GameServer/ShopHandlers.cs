@@ -76,39 +76,27 @@ namespace GameServerStandIn
 
         private static ClientRewardBase CreateOfferReward(UserData user, UserSpecialOfferData offer)
         {
-            switch (offer.RewardType)
+            if (offer.RewardType != ClientRewardBase.RewardType.HeroCard)
             {
-                case ClientRewardBase.RewardType.Mythril:
-                    return new ClientRewardMythril { Quantity = (short)offer.RewardQuantity };
-                case ClientRewardBase.RewardType.ElementShardGold:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Gold, Quantity = (short)offer.RewardQuantity };
-                case ClientRewardBase.RewardType.ElementShardWood:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Wood, Quantity = (short)offer.RewardQuantity };
-                case ClientRewardBase.RewardType.ElementShardWater:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Water, Quantity = (short)offer.RewardQuantity };
-                case ClientRewardBase.RewardType.ElementShardFire:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Fire, Quantity = (short)offer.RewardQuantity };
-                case ClientRewardBase.RewardType.ElementShardEarth:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Earth, Quantity = (short)offer.RewardQuantity };
-                case ClientRewardBase.RewardType.HeroCard:
-                    // A hero the user lacks comes as a new level-1 Common card.
-                    var owned = user.InventoryHeroes.Any(h => h.OccupationName == offer.RewardTypeExtra);
-                    return new ClientRewardHeroCard
-                    {
-                        Quantity = offer.RewardQuantity,
-                        IsNew = !owned,
-                        HeroData = new UserHeroData
-                        {
-                            OccupationName = offer.RewardTypeExtra,
-                            HeroLevel = 1,
-                            Tier = HeroTier.Common,
-                            AbilityLevels = new List<int> { 1, 1, 1, 1 },
-                            CardCount = offer.RewardQuantity
-                        }
-                    };
-                default:
-                    throw new InvalidOperationException("Special offer " + offer.Id + " has no reward of type " + offer.RewardType);
+                return ResourceReward(offer.RewardType, offer.RewardQuantity)
+                    ?? throw new InvalidOperationException("Special offer " + offer.Id + " has no reward of type " + offer.RewardType);
             }
+
+            // A hero the user lacks comes as a new level-1 Common card.
+            var owned = user.InventoryHeroes.Any(h => h.OccupationName == offer.RewardTypeExtra);
+            return new ClientRewardHeroCard
+            {
+                Quantity = offer.RewardQuantity,
+                IsNew = !owned,
+                HeroData = new UserHeroData
+                {
+                    OccupationName = offer.RewardTypeExtra,
+                    HeroLevel = 1,
+                    Tier = HeroTier.Common,
+                    AbilityLevels = new List<int> { 1, 1, 1, 1 },
+                    CardCount = offer.RewardQuantity
+                }
+            };
         }
     }
 }

@@ -44,28 +44,8 @@ namespace GameServerStandIn
         /// </summary>
         private static ClientRewardBase CreatePendingReward(UserPendingRewardData pendingReward)
         {
-            var quantity = pendingReward.RewardQuantity;
-            switch (pendingReward.RewardType)
-            {
-                case ClientRewardBase.RewardType.Gold:
-                    return new ClientRewardGold { Quantity = quantity };
-                case ClientRewardBase.RewardType.Diamond:
-                    return new ClientRewardDiamond { Quantity = quantity };
-                case ClientRewardBase.RewardType.Mythril:
-                    return new ClientRewardMythril { Quantity = (short)quantity };
-                case ClientRewardBase.RewardType.ElementShardGold:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Gold, Quantity = (short)quantity };
-                case ClientRewardBase.RewardType.ElementShardWood:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Wood, Quantity = (short)quantity };
-                case ClientRewardBase.RewardType.ElementShardWater:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Water, Quantity = (short)quantity };
-                case ClientRewardBase.RewardType.ElementShardFire:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Fire, Quantity = (short)quantity };
-                case ClientRewardBase.RewardType.ElementShardEarth:
-                    return new ClientRewardElementShard { Element = GlobalCommon.GemElement.Earth, Quantity = (short)quantity };
-                default:
-                    throw new InvalidOperationException("Pending reward " + pendingReward.Id + " has no reward of type " + pendingReward.RewardType);
-            }
+            return ResourceReward(pendingReward.RewardType, pendingReward.RewardQuantity)
+                ?? throw new InvalidOperationException("Pending reward " + pendingReward.Id + " has no reward of type " + pendingReward.RewardType);
         }
     }
 }

@@ -131,7 +131,7 @@ namespace UnityEngine
             return !IsPending;
         }
 
-        /// <summary>Destroys every object at once (with OnDestroy) and starts time again at 0; for tests.</summary>
+        /// <summary>Destroys every object at once (with OnDestroy), starts time again at 0 and leaves the next purchase unpaid; for tests.</summary>
         public static void Reset()
         {
             foreach (var go in Objects.Where(o => !o.Destroyed && o.transform.parent == null).ToList())
@@ -149,6 +149,7 @@ namespace UnityEngine
             Input.Reset();
             RemoteSettings.Reset();
             PlayerPrefs.Reset();
+            Purchasing.StandardPurchasingModule.TestPaysNextPurchase = false;
         }
 
         /// <summary>The newest active object of that name having a T, or null.</summary>

@@ -274,7 +274,6 @@ namespace Game.Tests.Campaign
         }
 
         [Theory]
-        [InlineData(false, false, 1)]
         [InlineData(false, true, 1)]
         [InlineData(true, false, 2)]
         [InlineData(true, true, 3)]

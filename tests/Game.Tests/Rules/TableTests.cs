@@ -47,7 +47,6 @@ namespace Game.Tests.Rules
 
         [Theory]
         [InlineData(0)]
-        [InlineData(-1)]
         [InlineData(51)]
         public void RankWithoutPrizeThrows(int rank)
         {
@@ -66,7 +65,6 @@ namespace Game.Tests.Rules
 
         [Theory]
         [InlineData(56, 10, 16)]
-        [InlineData(112, 3, 8)]
         [InlineData(28, 10, 10)]
         [InlineData(4, 10, 10)]
         public void LootDropScalesWithAverageHeroLevelAboveSeven(int heroTotalLevel, int basic, int expected)

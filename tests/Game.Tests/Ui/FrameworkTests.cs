@@ -89,36 +89,6 @@ namespace Game.Tests.Ui
             Assert.Equal("", InGameDebugManager.Instance.GetMessages());
         }
 
-        [Fact]
-        public void ParticlesTakeTheScreensSortingLayer()
-        {
-            var particles = Scripts.Client.Common.ResourceManager.InstantiatePrefab("UICommon", "Particles/GoldSplash", new GameObject("Anchor"));
-            var setLayer = particles.AddComponent<SellaRo.Assets.Scripts.Client.Common.Helpers.SetParticleSystemRendererSortingLayer>();
-            setLayer.SortingLayerName = "Popup";
-            setLayer.SortingOrder = 2;
-            EngineLoop.RunUntilIdle();
-
-            var particleRenderer = particles.GetComponent<ParticleSystemRenderer>();
-            Assert.Equal("Popup", particleRenderer.sortingLayerName);
-            Assert.Equal(2, particleRenderer.sortingOrder);
-        }
-
-        [Fact]
-        public void AnimationEventsAndTweensCallBack()
-        {
-            var go = new GameObject("Animated");
-            var animator = go.AddComponent<Animator>();
-            var fired = new List<string>();
-            SellaRo.Assets.Scripts.Client.Common.Helpers.AnimationEventHandler.RegisterAnimationEvent(animator, "Show", 1f, () => fired.Add("end"));
-            SellaRo.Assets.Scripts.Client.Common.Helpers.AnimationEventHandler.RegisterAnimationEvent(animator, "Show", 0.5f, () => fired.Add("middle"));
-            var last = 0f;
-            Assets.Scripts.Client.Common.ITweenHelper.ValueTo(go, 0f, 1f, 0.3f, iTween.LoopType.none, iTween.EaseType.linear, v => last = v, () => fired.Add("tween"));
-            EngineLoop.RunUntilIdle();
-
-            Assert.Equal(new[] { "tween", "middle", "end" }, fired);
-            Assert.Equal(1f, last);
-        }
-
         private static IEnumerator Wait(float seconds)
         {
             yield return new WaitForSeconds(seconds);

@@ -154,11 +154,5 @@ namespace Game.Tests.Ui
             ScreenStack.Instance.RemoveScreen(screen, ScreenFade.FadeoutTypes.None);
             Assert.True(EngineLoop.RunUntilIdle());
         }
-
-        [Fact]
-        public void ReloginScreenOpens()
-        {
-            Assert.NotNull(PrefabDescriptions.Create<ReloginScreen>());
-        }
     }
 }

@@ -103,9 +103,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
 
         private void Start()
         {
-            AdRemovalBundlePanel.BuyButtonClicked += OnAdRemovalBundleClicked;
-            DoubleStaminaBundlePanel.BuyButtonClicked += OnDoubleStaminaBundleClicked;
-            _adPlusStaminaBundlePanel.BuyButtonClicked += OnAdPlusStaminaBundleClicked;
+            AdRemovalBundlePanel.BuyButtonClicked += OpenBundleScreen<AdRemovalBundlePurchaseScreen>("Screens/AdRemovalBundlePurchaseScreen/Screen");
+            DoubleStaminaBundlePanel.BuyButtonClicked += OpenBundleScreen<DoubleStaminaBundlePurchaseScreen>("Screens/DoubleStaminaBundlePurchaseScreen/Screen");
+            _adPlusStaminaBundlePanel.BuyButtonClicked += OpenBundleScreen<AdPlusStaminaBundlePurchaseScreen>("Screens/AdPlusStaminaBundlePurchaseScreen/Screen");
 
             // The store may finish initialising after the panel starts.
             UnityPurchaser.InitializedHandler += OnPurchaserInitialized;
@@ -202,38 +202,19 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             }
         }
 
-        private void OnAdRemovalBundleClicked(IMarketPlaceProduct product)
+        /// <summary>
+        /// A tile's click: opens the bundle's purchase screen of type T (at its prefab path) for the
+        /// product; its Buy buys the product from the store.
+        /// </summary>
+        private static Action<IMarketPlaceProduct> OpenBundleScreen<T>(string prefabPath) where T : ScreenLogic
         {
-            ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<AdRemovalBundlePurchaseScreen>(
-                "Screens/AdRemovalBundlePurchaseScreen/Screen",
+            return product => ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<T>(
+                prefabPath,
                 screen =>
                 {
-                    screen.Setup(product);
-                    screen.BuyProductClicked = BuyFromPurchaseScreen;
-                },
-                ScreenFade.FadeinTypes.ClassicPopup, true, true, false, null));
-        }
-
-        private void OnDoubleStaminaBundleClicked(IMarketPlaceProduct product)
-        {
-            ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<DoubleStaminaBundlePurchaseScreen>(
-                "Screens/DoubleStaminaBundlePurchaseScreen/Screen",
-                screen =>
-                {
-                    screen.Setup(product);
-                    screen.BuyProductClicked = BuyFromPurchaseScreen;
-                },
-                ScreenFade.FadeinTypes.ClassicPopup, true, true, false, null));
-        }
-
-        private void OnAdPlusStaminaBundleClicked(IMarketPlaceProduct product)
-        {
-            ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<AdPlusStaminaBundlePurchaseScreen>(
-                "Screens/AdPlusStaminaBundlePurchaseScreen/Screen",
-                screen =>
-                {
-                    screen.Setup(product);
-                    screen.BuyProductClicked = BuyFromPurchaseScreen;
+                    // The bundle screens share Setup and BuyProductClicked but no base class.
+                    typeof(T).GetMethod("Setup").Invoke(screen, new object[] { product });
+                    typeof(T).GetField("BuyProductClicked").SetValue(screen, (Action<IMarketPlaceProduct>)BuyFromPurchaseScreen);
                 },
                 ScreenFade.FadeinTypes.ClassicPopup, true, true, false, null));
         }
