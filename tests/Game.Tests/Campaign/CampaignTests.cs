@@ -338,48 +338,44 @@ namespace Game.Tests.Campaign
             }
         }
 
-        [Fact]
-        public void FightEndCardsShowTheRewardsNamesAndNoQuantityWhereThereIsNone()
+        /// <summary>Shows the fight-end screen of a level 1-1 win that gives these rewards, run to its end.</summary>
+        private static CampaignFightEndScreen ShowFightEnd(List<SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase> rewards)
         {
             GamePlayContext.CurrentFightRace = CampaignRace.Area1;
             GamePlayContext.CurrentFightLevelOrder = 1;
             var response = new Common.Assets.Scripts.Common.HttpMessages.ReportCampaignFightEndMessage.ResponseData
             {
-                Rewards = new List<SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase>
-                {
-                    new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardGold { Quantity = 10 },
-                    new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardElementShard { Element = GemElement.Earth, Quantity = 2 },
-                    new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardHeroCard { Quantity = 1, IsNew = true, HeroData = new UserHeroData { OccupationName = "Player Hero Odin", Tier = HeroTier.Original } },
-                    new PurchasedItemAdRemover(),
-                },
+                Rewards = rewards,
                 CampaignData = Client.Campaign,
             };
             ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<CampaignFightEndScreen>(
                 "Screens/CampaignFightEndScreen/Screen", s => s.FightEndResponse = response));
             EngineLoop.RunUntilIdle();
             EngineLoop.RunFor(15f);
+            return ScreenStack.Instance.GetScreen<CampaignFightEndScreen>();
+        }
 
-            var cards = ScreenStack.Instance.GetScreen<CampaignFightEndScreen>().RewardsAnchorList4.Select(a => a.GetComponentInChildren<CampaignFightEndReward>());
+        [Fact]
+        public void FightEndCardsShowTheRewardsNamesAndNoQuantityWhereThereIsNone()
+        {
+            var end = ShowFightEnd(new List<SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase>
+            {
+                new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardGold { Quantity = 10 },
+                new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardElementShard { Element = GemElement.Earth, Quantity = 2 },
+                new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardHeroCard { Quantity = 1, IsNew = true, HeroData = new UserHeroData { OccupationName = "Player Hero Odin", Tier = HeroTier.Original } },
+                new PurchasedItemAdRemover(),
+            });
+
+            var cards = end.RewardsAnchorList4.Select(a => a.GetComponentInChildren<CampaignFightEndReward>());
             Assert.Equal(new[] { "Gold x10", "Earth Shard x2", "Odin x1", "One Ad Remover " }, cards.Select(c => c.NameText.text + " " + c.QuantityText.text));
         }
 
         [Fact]
         public void MoreThanSixRewardsAreAllGrantedAndTheFirstSixShownInTheSixAnchorLayout()
         {
-            GamePlayContext.CurrentFightRace = CampaignRace.Area1;
-            GamePlayContext.CurrentFightLevelOrder = 1;
-            var response = new Common.Assets.Scripts.Common.HttpMessages.ReportCampaignFightEndMessage.ResponseData
-            {
-                Rewards = Enumerable.Range(1, 7).Select(i => (SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase)
-                    new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardGold { Quantity = 10 }).ToList(),
-                CampaignData = Client.Campaign,
-            };
-            ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<CampaignFightEndScreen>(
-                "Screens/CampaignFightEndScreen/Screen", s => s.FightEndResponse = response));
-            EngineLoop.RunUntilIdle();
-            EngineLoop.RunFor(15f);
+            var end = ShowFightEnd(Enumerable.Range(1, 7).Select(i => (SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase)
+                new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardGold { Quantity = 10 }).ToList());
 
-            var end = ScreenStack.Instance.GetScreen<CampaignFightEndScreen>();
             Assert.Equal(70, Client.InventoryData.Gold);
             Assert.All(end.RewardsAnchorList6, a => Assert.NotNull(a.GetComponentInChildren<CampaignFightEndReward>()));
             Assert.True(end.HomeButton.gameObject.activeSelf);
