@@ -103,9 +103,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
 
         private void Start()
         {
-            AdRemovalBundlePanel.BuyButtonClicked += OpenBundleScreen<AdRemovalBundlePurchaseScreen>("Screens/AdRemovalBundlePurchaseScreen/Screen");
-            DoubleStaminaBundlePanel.BuyButtonClicked += OpenBundleScreen<DoubleStaminaBundlePurchaseScreen>("Screens/DoubleStaminaBundlePurchaseScreen/Screen");
-            _adPlusStaminaBundlePanel.BuyButtonClicked += OpenBundleScreen<AdPlusStaminaBundlePurchaseScreen>("Screens/AdPlusStaminaBundlePurchaseScreen/Screen");
+            AdRemovalBundlePanel.BuyButtonClicked += OpenBundleScreen<AdRemovalBundlePurchaseScreen>("Screens/AdRemovalBundlePurchaseScreen/Screen",
+                (screen, product) => { screen.Setup(product); screen.BuyProductClicked = BuyFromPurchaseScreen; });
+            DoubleStaminaBundlePanel.BuyButtonClicked += OpenBundleScreen<DoubleStaminaBundlePurchaseScreen>("Screens/DoubleStaminaBundlePurchaseScreen/Screen",
+                (screen, product) => { screen.Setup(product); screen.BuyProductClicked = BuyFromPurchaseScreen; });
+            _adPlusStaminaBundlePanel.BuyButtonClicked += OpenBundleScreen<AdPlusStaminaBundlePurchaseScreen>("Screens/AdPlusStaminaBundlePurchaseScreen/Screen",
+                (screen, product) => { screen.Setup(product); screen.BuyProductClicked = BuyFromPurchaseScreen; });
 
             // The store may finish initialising after the panel starts.
             UnityPurchaser.InitializedHandler += OnPurchaserInitialized;
@@ -203,20 +206,13 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         }
 
         /// <summary>
-        /// A tile's click: opens the bundle's purchase screen of type T (at its prefab path) for the
-        /// product; its Buy buys the product from the store.
+        /// A tile's click: opens the bundle's purchase screen of type T (at its prefab path) and sets
+        /// it up for the product with the screen's own typed calls.
         /// </summary>
-        private static Action<IMarketPlaceProduct> OpenBundleScreen<T>(string prefabPath) where T : ScreenLogic
+        private static Action<IMarketPlaceProduct> OpenBundleScreen<T>(string prefabPath, Action<T, IMarketPlaceProduct> setup) where T : ScreenLogic
         {
             return product => ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<T>(
-                prefabPath,
-                screen =>
-                {
-                    // The bundle screens share Setup and BuyProductClicked but no base class.
-                    typeof(T).GetMethod("Setup").Invoke(screen, new object[] { product });
-                    typeof(T).GetField("BuyProductClicked").SetValue(screen, (Action<IMarketPlaceProduct>)BuyFromPurchaseScreen);
-                },
-                ScreenFade.FadeinTypes.ClassicPopup, true, true, false, null));
+                prefabPath, screen => setup(screen, product), ScreenFade.FadeinTypes.ClassicPopup, true, true, false, null));
         }
 
         private static void BuyFromPurchaseScreen(IMarketPlaceProduct product)
