@@ -30,8 +30,8 @@ namespace SellaRo.Assets.Scripts.Client.Common {
       ServerUrl = "https://www.sellaro.com/Handlers/";
       AssetBundlesUrl = "https://sellaro.s3.amazonaws.com/AssetBundles/";
 
-      // Each call adds another handler, so calling Initialize again runs the update handler once
-      // per subscription.
+      // Removed first, so calling Initialize again keeps a single subscription.
+      RemoteSettings.Updated -= RemoteSettingsOnUpdated;
       RemoteSettings.Updated += RemoteSettingsOnUpdated;
 
     }

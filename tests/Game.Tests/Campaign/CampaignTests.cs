@@ -339,13 +339,15 @@ namespace Game.Tests.Campaign
         }
 
         /// <summary>Shows the fight-end screen of a level 1-1 win that gives these rewards, run to its end.</summary>
-        private static CampaignFightEndScreen ShowFightEnd(List<SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase> rewards)
+        private static CampaignFightEndScreen ShowFightEnd(List<SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase> rewards,
+            SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase extraReward = null)
         {
             GamePlayContext.CurrentFightRace = CampaignRace.Area1;
             GamePlayContext.CurrentFightLevelOrder = 1;
             var response = new Common.Assets.Scripts.Common.HttpMessages.ReportCampaignFightEndMessage.ResponseData
             {
                 Rewards = rewards,
+                ExtraRewards = extraReward ?? new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardNothing(),
                 CampaignData = Client.Campaign,
             };
             ScreenStack.Instance.StartCoroutine(ScreenStack.Instance.PushScreenNew<CampaignFightEndScreen>(
@@ -379,6 +381,38 @@ namespace Game.Tests.Campaign
             Assert.Equal(70, Client.InventoryData.Gold);
             Assert.All(end.RewardsAnchorList6, a => Assert.NotNull(a.GetComponentInChildren<CampaignFightEndReward>()));
             Assert.True(end.HomeButton.gameObject.activeSelf);
+        }
+
+        [Theory]
+        // Claimed: no gold is shown to merge the extra diamonds into, so they stay in their panel.
+        [InlineData(true, 345, null)]
+        [InlineData(false, 340, "This reward is no longer available.")]
+        public void AfterTheAdVideoTheExtraRewardClaimEndsWithHomeUsable(bool serverHasTheFight, int diamonds, string popup)
+        {
+            StartGame();
+            var extra = new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardDiamond { Quantity = 5 };
+            if (serverHasTheFight)
+            {
+                var stream = new System.IO.MemoryStream();
+                SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase.SerializeReward(new System.IO.BinaryWriter(stream), extra);
+                Server.File.CampaignFights.Add(new GameServerStandIn.CampaignFightRecord { UserId = SampleUserId, Ended = true, ExtraReward = stream.ToArray() });
+            }
+            UnityEngine.Advertisements.Advertisement.TestAdReady = true;
+            try
+            {
+                var end = ShowFightEnd(new List<SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase>
+                    { new SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardGold { Quantity = 10 } }, extra);
+
+                Assert.True(EngineLoop.Click(end.WatchAdsButton.name));
+                EngineLoop.RunFor(2f);
+                Assert.Equal(diamonds, Client.InventoryData.Diamond);
+                Assert.Equal(popup, ScreenStack.Instance.GetScreen<Popup>()?.ContentTextBox.text);
+                Assert.True(end.HomeButton.interactable);
+            }
+            finally
+            {
+                UnityEngine.Advertisements.Advertisement.TestAdReady = false;
+            }
         }
     }
 }

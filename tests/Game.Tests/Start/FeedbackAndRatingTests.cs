@@ -58,9 +58,12 @@ namespace Game.Tests.Start
             EngineLoop.RunUntilIdle();
             Assert.Null(ScreenStack.Instance.GetScreen<FeedbackScreen>());
 
-            // With the server stopped the error shows and the screen keeps its text.
+            // The sent text is no longer a draft. With the server stopped the error shows and the
+            // screen keeps its text.
             Server.Stop();
             screen = OpenFeedback();
+            Assert.Equal("", screen.TextInput.text);
+            Assert.True(EngineLoop.Type(screen.TextInput.name, "More heroes please"));
             screen.ButtonSubmit.Click();
             EngineLoop.RunUntilIdle();
             Assert.False(string.IsNullOrEmpty(ScreenStack.Instance.GetScreen<Popup>().ContentTextBox.text));

@@ -69,6 +69,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         private GameObject _extraRewardObj;
 
         private bool _isDailyRift;
+        private bool _isFarthestCompletedLevel;
 
         private Product _adsRemovalBundleProduct;
 
@@ -137,9 +138,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
             // This compares against the stored campaign before the response replaces it, so
             // "farthest" means the level the player was on when the fight began.
-            bool isFarthestCompletedLevel = ClientUserDataManager.Instance.UserData.Campaign.Race == GamePlayContext.CurrentFightRace
+            // It is kept for the ad events, which come after the update.
+            _isFarthestCompletedLevel = ClientUserDataManager.Instance.UserData.Campaign.Race == GamePlayContext.CurrentFightRace
                 && ClientUserDataManager.Instance.UserData.Campaign.LevelOrder == GamePlayContext.CurrentFightLevelOrder;
-            AnalyticsEventHelper.LevelComplete(GamePlayContext.CurrentFightRace, GamePlayContext.CurrentFightLevelOrder, isFarthestCompletedLevel, starCount);
+            AnalyticsEventHelper.LevelComplete(GamePlayContext.CurrentFightRace, GamePlayContext.CurrentFightLevelOrder, _isFarthestCompletedLevel, starCount);
 
             // Pending rewards are replaced wholesale with the server's list, not merged.
             ClientUserDataManager.Instance.UserData.UserPendingRewards.Clear();
@@ -427,8 +429,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 ExtraRewardPanel.interactable = true;
                 HomeButton.gameObject.SetActive(true);
 
-                bool isFarthestLevel = ClientUserDataManager.Instance.UserData.Campaign.Race == GamePlayContext.CurrentFightRace
-                    && ClientUserDataManager.Instance.UserData.Campaign.LevelOrder == GamePlayContext.CurrentFightLevelOrder;
+                bool isFarthestLevel = _isFarthestCompletedLevel;
                 // Only atom rewards carry a quantity. Any other reward reports 0 to analytics.
                 var quantity = _extraRewards is IAtomReward
                     ? (_extraRewards as IAtomReward).TheQuantity
@@ -521,14 +522,13 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             else if (Advertisement.IsReady("rewardedVideo"))
             {
                 // Home is locked while the video plays. It is re-enabled on skip or failure, or
-                // once the extra reward finishes merging.
+                // once the extra reward is granted and shown.
                 HomeButton.interactable = false;
 
                 var options = new ShowOptions() { resultCallback = HandleShowResult, gamerSid = ClientUserDataManager.Instance.UserData.UserId.ToString() };
                 Advertisement.Show("rewardedVideo", options);
 
-                bool isFarthestLevel = ClientUserDataManager.Instance.UserData.Campaign.Race == GamePlayContext.CurrentFightRace
-                    && ClientUserDataManager.Instance.UserData.Campaign.LevelOrder == GamePlayContext.CurrentFightLevelOrder;
+                bool isFarthestLevel = _isFarthestCompletedLevel;
                 var quantity = _extraRewards is IAtomReward
                     ? (_extraRewards as IAtomReward).TheQuantity
                     : 0;
@@ -561,7 +561,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         private void RewardUserForWatchingAds(int userId)
         {
             // The button is hidden before the request so the extra reward cannot be claimed twice.
-            // On a network error only Home is restored, not this button.
+            // On a refused claim or a network error only Home is restored, not this button.
             WatchAdsButton.gameObject.SetActive(false);
 
             var message = new WatchAdsAfterFightMessage(new WatchAdsAfterFightMessage.RequestData
@@ -579,6 +579,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     else
                     {
                         global::Scripts.Client.UI.BasicControls.ScreenStack.Instance.PopupNoCloseButton(response.ErrorMessage, "OK", null, null, null);
+                        HomeButton.interactable = true;
                     }
                 },
                 (error, errorDetails) =>
@@ -598,11 +599,15 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             ClientUserDataManager.Instance.FireUserInventoryDataRefreshedEvent();
             ClientUserDataManager.Instance.FireUserHeroDataRefreshedEvent();
 
-            // This looks up the first earned reward of the same type as the extra reward. Its
-            // index is then used in _rewardObjs, which only holds the displayed atom objects.
-            // These line up only when each reward yields one atom and the match is within the
-            // first six. FindIndex returns -1 when nothing matches.
-            var previousGotRewardIndex = _rewards.FindIndex(r => r.IsSameType(extraReward));
+            // This looks up the first displayed atom reward of the same type as the extra reward;
+            // _rewardObjs holds one object for each, in order. With none, the extra reward stays
+            // shown in its panel.
+            var previousGotRewardIndex = _rewards.SelectMany(r => r.GetAtomRewards()).Take(_rewardObjs.Count).ToList().FindIndex(r => r.IsSameType(extraReward));
+            if (previousGotRewardIndex < 0)
+            {
+                HomeButton.interactable = true;
+                yield break;
+            }
             var rewardAnchor = _rewardObjs[previousGotRewardIndex].transform.parent;
             ((RectTransform)rewardAnchor.transform).transform.SetAsLastSibling();
 

@@ -65,10 +65,11 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
             var submitUserFeedbackMessage = new SubmitUserFeedbackMessage(data);
 
-            // The screen stays open until the thank-you popup is confirmed, and the draft is not
-            // cleared after a successful send.
+            // The screen stays open until the thank-you popup is confirmed; the sent text is no
+            // longer a draft.
             Action<SubmitUserFeedbackMessage.ResponseData> successAction = response =>
             {
+                DraftContent = string.Empty;
                 ScreenStack.Instance.PopupNoCloseButton("Thank you very much for submitting feedback!", "OK",
                                                       () =>
                                                       {

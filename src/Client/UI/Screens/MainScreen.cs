@@ -431,6 +431,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             ClientUserDataManager.Instance.UserHeroDataRefreshed -= this.OnUserHeroDataRefreshed;
 
             HorizontalScrollView.StartMovingToItem -= OnStartMovingToItem;
+            HorizontalScrollView.FinishMovingToItem -= OnFinishMovingToItem;
 
         }
 

@@ -26,7 +26,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         /// <summary>
         /// Guards against double clicks removing the screen twice during the fade-out.
         /// </summary>
-        private bool _closing;
+        protected bool _closing;
 
         public event Action Close;
 

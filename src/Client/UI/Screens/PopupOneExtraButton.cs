@@ -28,8 +28,13 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
         private void OnExtraButtonClicked()
         {
-            // No re-entry guard here: a second click before the fade ends asks to remove the
-            // screen again.
+            // The base class's guard, so a second click on either button before the fade ends
+            // does not remove the screen again.
+            if (_closing)
+            {
+                return;
+            }
+            _closing = true;
             _extraButtonClicked = true;
             ScreenStack.Instance.RemoveScreen(this);
         }
