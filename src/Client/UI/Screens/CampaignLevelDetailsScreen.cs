@@ -110,7 +110,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens {
 					var frontRowMonsterCount = frontRowMonsterConfigs.Count;
 					List<LevelMonsterData> backRowMonsterConfigs = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(race, levelOrder, waveIndex, false);
 
-					monsters.AddRange(frontRowMonsterConfigs.Select((LevelMonsterData t, int j) => SellaRo.Assets.Scripts.Client.GamePlay.CampaignAIPlayer.AdjustMonsterDataForDailyCampaign(t, ClientUserDataManager.Instance.UserData.DailyCampaign, Race, levelOrder, waveIndex, j + 0)).ToList<LevelMonsterData>());
+					monsters.AddRange(frontRowMonsterConfigs.Select((LevelMonsterData t, int j) => SellaRo.Assets.Scripts.Client.GamePlay.CampaignAIPlayer.AdjustMonsterDataForDailyCampaign(t, ClientUserDataManager.Instance.UserData.DailyCampaign, Race, levelOrder, waveIndex, j)).ToList<LevelMonsterData>());
 					// The slot index continues after the front row. With 3 front-row monsters, the
 					// back-row indices run 3, 4, and so on, so every slot in a wave gets a unique
 					// index.
@@ -120,13 +120,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens {
 				// Keeps one entry per occupation, the last after sorting, which is the strongest.
 				// With two "Archer" entries at tier 1 and tier 3, only the tier 3 one remains.
 				List<LevelMonsterData> retList = new List<LevelMonsterData>();
-				List<string> disDictKey = monsters.Select((LevelMonsterData lm) => lm.OccupationName).Distinct().ToList();
-				foreach (var key in disDictKey)
+				List<string> occupations = monsters.Select((LevelMonsterData lm) => lm.OccupationName).Distinct().ToList();
+				foreach (var ocName in occupations)
 				{
-					var ocName = key;
-					List<LevelMonsterData> qryDictKey = monsters.Where((LevelMonsterData lm) => lm.OccupationName == ocName).ToList();
-					qryDictKey.Sort(this);
-					retList.Add(qryDictKey.Last());
+					List<LevelMonsterData> monstersFromSameOccupation = monsters.Where((LevelMonsterData lm) => lm.OccupationName == ocName).ToList();
+					monstersFromSameOccupation.Sort(this);
+					retList.Add(monstersFromSameOccupation.Last());
 				}
 				monsters = retList;
 				monsters.Sort(this);
@@ -189,27 +188,27 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens {
 			// The shard card appears only with a positive drop rate and a non-Void element. An
 			// element outside the five cases still gets a card, but Setup is never called on it.
 			if (dropRate > 0 && elementType != GemElement.Void) {
-				var muGo = ResourceManager.InstantiateRectTransformPrefab("Menu", "Screens/DailyBonusScreen/ClientRewardElementShard", RewardsParent, Vector2.zero);
+				var elementShardGo = ResourceManager.InstantiateRectTransformPrefab("Menu", "Screens/DailyBonusScreen/ClientRewardElementShard", RewardsParent, Vector2.zero);
 
 				switch (elementType) {
 					case GemElement.Gold:
-						muGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardGold,
+						elementShardGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardGold,
 							DailyCampaignLootDrop.GetLootDropCount(ClientUserDataManager.Instance.UserData.DailyCampaign.HeroTotalLevel, 0));
 						break;
 					case GemElement.Wood:
-						muGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardWood,
+						elementShardGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardWood,
 							DailyCampaignLootDrop.GetLootDropCount(ClientUserDataManager.Instance.UserData.DailyCampaign.HeroTotalLevel, 0));
 						break;
 					case GemElement.Water:
-						muGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardWater,
+						elementShardGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardWater,
 							DailyCampaignLootDrop.GetLootDropCount(ClientUserDataManager.Instance.UserData.DailyCampaign.HeroTotalLevel, 0));
 						break;
 					case GemElement.Fire:
-						muGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardFire,
+						elementShardGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardFire,
 							DailyCampaignLootDrop.GetLootDropCount(ClientUserDataManager.Instance.UserData.DailyCampaign.HeroTotalLevel, 0));
 						break;
 					case GemElement.Earth:
-						muGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardEarth,
+						elementShardGo.GetComponent<DailyBonusItem>().Setup(DailyBonusType.ElementShardEarth,
 							DailyCampaignLootDrop.GetLootDropCount(ClientUserDataManager.Instance.UserData.DailyCampaign.HeroTotalLevel, 0));
 						break;
 				}
@@ -323,12 +322,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens {
 		}
 
 		private void OnGoToShopClicked() {
-			// Removes this screen before switching to the shop sub-panel at index 2 with its
-			// resources tab selected.
+			// Removes this screen before switching to the shop sub-panel with its resources tab
+			// selected.
 			ScreenStack.Instance.RemoveScreen(this);
 
-			MainScreen.Instance.GetSubPanel<OnlineShopPanel>(2).ResourcesToggle.isOn = true;
-			MainScreen.Instance.FocusOnSubPanel(2);
+			MainScreen.Instance.GetSubPanel<OnlineShopPanel>((int)MainScreen.PanelTypes.InAppPurchases).ResourcesToggle.isOn = true;
+			MainScreen.Instance.FocusOnSubPanel((int)MainScreen.PanelTypes.InAppPurchases);
 		}
 
 		private void OnDialogueFinished() {
@@ -341,11 +340,11 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens {
 		private void StartFight() {
 
 			var teamIndex = ClientUserDataManager.Instance.UserData.EquippedSetIndex;
-			Dictionary<int, UserHeroData> heroesMap;
-			Dictionary<int, UserHeroData> runeBoardsMap;
-			ClientUserDataManager.Instance.UserData.GetHeroesMapBySetIndex(teamIndex, out heroesMap, out runeBoardsMap);
+			Dictionary<int, UserHeroData> frontRowHeroes;
+			Dictionary<int, UserHeroData> backRowHeroes;
+			ClientUserDataManager.Instance.UserData.GetHeroesMapBySetIndex(teamIndex, out frontRowHeroes, out backRowHeroes);
 			
-			PendingAction pa = OnlineUserDataAdapter.JoinCampaignFight(Race, LevelOrder, teamIndex, heroesMap, runeBoardsMap,
+			PendingAction pa = OnlineUserDataAdapter.JoinCampaignFight(Race, LevelOrder, teamIndex, frontRowHeroes, backRowHeroes,
 				response => {
 					OnJoinFightSuccess(response, Race, LevelOrder);
 				}, error => {

@@ -171,8 +171,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 			List<string> occupations = levelMonsterDatas.Select(lm => lm.OccupationName).Distinct().ToList();
 			foreach (string ocName in occupations)
 			{
-				string ocName1 = ocName;
-				List<LevelMonsterData> monstersFromSameOccupation = levelMonsterDatas.Where(lm => lm.OccupationName == ocName1).ToList();
+				List<LevelMonsterData> monstersFromSameOccupation = levelMonsterDatas.Where(lm => lm.OccupationName == ocName).ToList();
 				monstersFromSameOccupation.Sort(this);
 
 				// Last() after the sort is the strongest monster of this occupation, a boss if
@@ -364,11 +363,11 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 			GamePlayContext.ElementShardDrops = response.MonsterElementShardDrops;
 			GamePlayContext.ElementShardElement = response.ElementShardElement;
 
-			string dictKey = GamePlayConfigManager.Instance.CampaignLevelConfigs[race][levelOrder].SceneName;
+			string levelSceneName = GamePlayConfigManager.Instance.CampaignLevelConfigs[race][levelOrder].SceneName;
 			// An empty SceneName in the level config falls back to the "GamePlay" scene. A
 			// CampaignPanel.SceneName other than "Use Level Scene" overrides the level's scene.
-			dictKey = string.IsNullOrEmpty(dictKey) ? "GamePlay" : dictKey;
-			string sceneName = (CampaignPanel.SceneName == "Use Level Scene") ? dictKey : CampaignPanel.SceneName;
+			levelSceneName = string.IsNullOrEmpty(levelSceneName) ? "GamePlay" : levelSceneName;
+			string sceneName = (CampaignPanel.SceneName == "Use Level Scene") ? levelSceneName : CampaignPanel.SceneName;
 			
 			string bundlePath = "Levels/" + sceneName;
 			string scenePath = sceneName;
