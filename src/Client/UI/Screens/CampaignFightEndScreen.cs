@@ -300,8 +300,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             HomeButton.interactable = false;
             var targetSceneName = "TitleScene";
             var loadingSceneName = "LoadingScene";
-            var scenesToKeepLoaded = new List<string>() { "GamePlay", "InGameHUD" };
-            LevelTransition.LoadLevel(targetSceneName, loadingSceneName, scenesToKeepLoaded, new List<string>() { "Menu" }, 3000, true);
+            var scenesToUnload = new List<string>() { "GamePlay", "InGameHUD" };
+            LevelTransition.LoadLevel(targetSceneName, loadingSceneName, scenesToUnload, new List<string>() { "Menu" }, 3000, true);
         }
 
         private IEnumerator VisualFlow(IEnumerable<ClientRewardBase> rewards, ClientRewardBase extraReward, int dbExtraRewardId, bool isDailyCampaign, bool finishDailyCampaign)
@@ -429,7 +429,6 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 ExtraRewardPanel.interactable = true;
                 HomeButton.gameObject.SetActive(true);
 
-                bool isFarthestLevel = _isFarthestCompletedLevel;
                 // Only atom rewards carry a quantity. Any other reward reports 0 to analytics.
                 var quantity = _extraRewards is IAtomReward
                     ? (_extraRewards as IAtomReward).TheQuantity
@@ -437,7 +436,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
                 if (!ClientUserDataManager.Instance.UserData.AdRemoved)
                 {
-                    AnalyticsEventHelper.AdOffer(GamePlayContext.CurrentFightRace, GamePlayContext.CurrentFightLevelOrder, isFarthestLevel, _extraRewards.GetRewardType(), quantity);
+                    AnalyticsEventHelper.AdOffer(GamePlayContext.CurrentFightRace, GamePlayContext.CurrentFightLevelOrder, _isFarthestCompletedLevel, _extraRewards.GetRewardType(), quantity);
                 }
             }
             else
@@ -528,11 +527,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 var options = new ShowOptions() { resultCallback = HandleShowResult, gamerSid = ClientUserDataManager.Instance.UserData.UserId.ToString() };
                 Advertisement.Show("rewardedVideo", options);
 
-                bool isFarthestLevel = _isFarthestCompletedLevel;
                 var quantity = _extraRewards is IAtomReward
                     ? (_extraRewards as IAtomReward).TheQuantity
                     : 0;
-                AnalyticsEventHelper.AdStart(GamePlayContext.CurrentFightRace, GamePlayContext.CurrentFightLevelOrder, isFarthestLevel, _extraRewards.GetRewardType(), quantity);
+                AnalyticsEventHelper.AdStart(GamePlayContext.CurrentFightRace, GamePlayContext.CurrentFightLevelOrder, _isFarthestCompletedLevel, _extraRewards.GetRewardType(), quantity);
             }
         }
 
@@ -609,14 +607,14 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 yield break;
             }
             var rewardAnchor = _rewardObjs[previousGotRewardIndex].transform.parent;
-            ((RectTransform)rewardAnchor.transform).transform.SetAsLastSibling();
+            rewardAnchor.SetAsLastSibling();
 
             // The extra reward is reparented under the matching reward's anchor while keeping its
             // world position. It then moves to the anchor origin and scales to 1 over
             // ScaleAndMoveRewardDuration.
             _extraRewardObj.GetComponentInChildren<Animator>().enabled = false;
-            ((RectTransform)_extraRewardObj.GetComponent<RectTransform>()).SetParent(rewardAnchor, true);
-            ((RectTransform)_extraRewardObj.GetComponent<RectTransform>()).SetAsLastSibling();
+            _extraRewardObj.GetComponent<RectTransform>().SetParent(rewardAnchor, true);
+            _extraRewardObj.GetComponent<RectTransform>().SetAsLastSibling();
             
             var newPosition = _extraRewardObj.GetComponent<RectTransform>().anchoredPosition3D;
             var path = new[] {
@@ -624,10 +622,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 new Vector3(0, 0, 0)
             };
 
-            var currentScale = ((RectTransform)_extraRewardObj.GetComponent<RectTransform>()).localScale.x;
+            var currentScale = _extraRewardObj.GetComponent<RectTransform>().localScale.x;
             ITweenHelper.MoveAlongPath(_extraRewardObj, path, iTween.EaseType.easeOutCubic, iTween.LoopType.none, ScaleAndMoveRewardDuration);
             ITweenHelper.ValueTo(_extraRewardObj, currentScale, 1f, ScaleAndMoveRewardDuration, iTween.LoopType.none, iTween.EaseType.linear,
-                    d => { ((RectTransform)_extraRewardObj.GetComponent<RectTransform>()).localScale = new Vector3(d, d, 1f); });
+                    d => { _extraRewardObj.GetComponent<RectTransform>().localScale = new Vector3(d, d, 1f); });
             SFXPlayer.Instance.PlayOneShot(SFXPlayer.SfxGroup.UI, "HeroLevelUp");
 
             yield return new WaitForSeconds(ScaleAndMoveRewardDuration);
