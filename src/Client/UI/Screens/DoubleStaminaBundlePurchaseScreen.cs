@@ -48,7 +48,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 var price = MarketPlaceCommon.GetPrice(product);
                 // The former price is twice the current price rounded down, plus 0.99: a price of
                 // 4.99 becomes floor(9.98) + 0.99 = 9.99.
-                var oldPrice = Mathf.Floor(price * 2) + 0.99f;
+                var oldPrice = Mathf.Floor(price * OriginalValue) + 0.99f;
                 // The store string's text before its first digit is reused as the currency prefix,
                 // so "$4.99" yields "Was $9.99".
                 _oldPriceText.text = "Was " + Product.ProductPrice.Substring(0, index) + oldPrice.ToString("F2");

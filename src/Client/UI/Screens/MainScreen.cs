@@ -146,20 +146,20 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             this.ButtonGetMoreStamina.onClick.AddListener(
                 () =>
                     {
-                        GetSubPanel<OnlineShopPanel>(2).ResourcesToggle.isOn = true;
-                        NavigateToPanel(2);
+                        GetSubPanel<OnlineShopPanel>((int)PanelTypes.InAppPurchases).ResourcesToggle.isOn = true;
+                        NavigateToPanel((int)PanelTypes.InAppPurchases);
                     });
             this.ButtonGetMoreGold.onClick.AddListener(
                 () =>
                 {
-                    GetSubPanel<OnlineShopPanel>(2).ResourcesToggle.isOn = true;
-                    NavigateToPanel(2);
+                    GetSubPanel<OnlineShopPanel>((int)PanelTypes.InAppPurchases).ResourcesToggle.isOn = true;
+                    NavigateToPanel((int)PanelTypes.InAppPurchases);
                 });
             this.ButtonGetMoreDiamond.onClick.AddListener(
                 () =>
                 {
-                    GetSubPanel<OnlineShopPanel>(2).DiamondPackToggle.isOn = true;
-                    NavigateToPanel(2);
+                    GetSubPanel<OnlineShopPanel>((int)PanelTypes.InAppPurchases).DiamondPackToggle.isOn = true;
+                    NavigateToPanel((int)PanelTypes.InAppPurchases);
                 });
 
             HorizontalScrollView.StartMovingToItem += OnStartMovingToItem;
@@ -479,10 +479,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                                            && ih.Tier != HeroTier.Legendary
                                            && ih.HeroLevel >= HeroConstants.HeroTierUpLevelMap[ih.Tier];
                 var isAbilityUpgrade = false;
-                var o = HeroFactory.Instance.GetHeroOccupation(ih.OccupationName);
+                var heroOccupation = HeroFactory.Instance.GetHeroOccupation(ih.OccupationName);
                 // Stops at the first ability slot that can be upgraded. One is enough to count the
                 // hero.
-                for (int i = 0; i < o.AbilitySlots.Count; i++)
+                for (int i = 0; i < heroOccupation.AbilitySlots.Count; i++)
                 {
                     if (HeroAbilityPanel.CanUpgrade(ih, i))
                     {

@@ -21,8 +21,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
         void OnRateAppClicked()
         {
-            var re = new RateTheAppMessage(new RateTheAppMessage.RequestData());
-            HttpMessageManager.SendHttpMessage<RateTheAppMessage.RequestData, RateTheAppMessage.ResponseData>(re, OnRateAppFinished, null);
+            var message = new RateTheAppMessage(new RateTheAppMessage.RequestData());
+            HttpMessageManager.SendHttpMessage<RateTheAppMessage.RequestData, RateTheAppMessage.ResponseData>(message, OnRateAppFinished, null);
             // The store page opens and the popup closes without waiting for the server reply.
             Application.OpenURL(RemoteSettingsTest.AppUrl_GooglePlayStore);
             ScreenStack.Instance.RemoveScreen(this);
