@@ -38,8 +38,7 @@ namespace SellaRo.Assets.Scripts.Common.ClientRewards
         }
 
         /// <summary>
-        /// Only the member names appear in the shown code; none of these values are written by the
-        /// reward serializers.
+        /// The reward serializers write a reward's class name, not this value.
         /// </summary>
         public enum RewardType
         {

@@ -20,7 +20,7 @@ using static Common.Assets.Scripts.Common.GlobalCommon;
 namespace Game.Tests.Campaign
 {
     /// <summary>
-    /// J3-J6: the campaign from the main menu's campaign panel through the level details, the fight
+    /// The campaign from the main menu's campaign panel through the level details, the fight
     /// join, the fight end and the after-fight follow-ups, against the server stand-in.
     /// </summary>
     public class CampaignTests : ServerTestBase

@@ -17,7 +17,7 @@ using static SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase;
 namespace Game.Tests.Rules
 {
     /// <summary>
-    /// Reward rules (J9): every reward class applied to the user's data, described and serialized.
+    /// Reward rules: every reward class applied to the user's data, described and serialized.
     /// </summary>
     public class RewardRulesTests : EngineTestBase
     {

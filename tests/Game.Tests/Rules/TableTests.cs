@@ -16,7 +16,7 @@ using static SellaRo.Assets.Scripts.Common.PurchaseCommon;
 namespace Game.Tests.Rules
 {
     /// <summary>
-    /// The shared tables and data (J10).
+    /// The shared tables and data.
     /// </summary>
     public class TableTests : EngineTestBase
     {

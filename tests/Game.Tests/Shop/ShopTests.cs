@@ -25,7 +25,7 @@ using Xunit;
 namespace Game.Tests.Shop
 {
     /// <summary>
-    /// J8, J11, J12, J13 and TestUnityPurchaser (J24): the store purchaser, the bundle tiles and screens,
+    /// TestUnityPurchaser, the store purchaser, the bundle tiles and screens,
     /// the special offers and the purchase success screen. The billing stand-in answers unpaid unless a
     /// test pays through its hook; the server stand-in accepts no receipt.
     /// </summary>

@@ -23,7 +23,7 @@ namespace Game.Tests.Social
     using App42Game = com.shephertz.app42.paas.sdk.csharp.game.Game;
 
     /// <summary>
-    /// Leaderboards (J14) and pending rewards (J7) from the start, against the App42 stand-in seeded from
+    /// Leaderboards and pending rewards from the start, against the App42 stand-in seeded from
     /// Resources/App42Data.json (User_1001 is 4th on Victory, 12th on Collected Cards, absent from Total
     /// Combo) and the sample user's three pending-reward groups.
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests.Start
 {
     /// <summary>
-    /// J19: the debug log of the started game.
+    /// The debug log of the started game.
     /// </summary>
     public class DebugLogTests : ServerTestBase
     {

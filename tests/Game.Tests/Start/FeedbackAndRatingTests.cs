@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests.Start
 {
     /// <summary>
-    /// J15 (feedback screen) and J16 (rate the app), against the server stand-in.
+    /// The feedback screen and rating the app, against the server stand-in.
     /// </summary>
     public class FeedbackAndRatingTests : ServerTestBase
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests.Start
 {
     /// <summary>
-    /// J2: the navigation toggles move focus between the five sub-panels, the get-more buttons open
+    /// The navigation toggles move focus between the five sub-panels, the get-more buttons open
     /// the shop on the right tab, and settings and materials open their screens.
     /// </summary>
     public class MainMenuTests : ServerTestBase

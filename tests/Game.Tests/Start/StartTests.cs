@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Start
 {
     /// <summary>
-    /// J1: the start logs the sample user in and MainScreen shows their gold, diamonds, stamina and notices.
+    /// The start logs the sample user in and MainScreen shows their gold, diamonds, stamina and notices.
     /// </summary>
     public class StartTests : ServerTestBase
     {

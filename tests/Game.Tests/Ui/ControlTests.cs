@@ -15,7 +15,7 @@ using Xunit;
 namespace Game.Tests.Ui
 {
     /// <summary>
-    /// J17, J20, J21, J22, J23, J24: controls, debug switches, stats and the test scenes.
+    /// Controls, debug switches, stats and the test scenes.
     /// </summary>
     public class ControlTests : EngineTestBase
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Ui
 {
     /// <summary>
-    /// J18: popups and small screens, pushed through ScreenStack or opened as a scene would.
+    /// Popups and small screens, pushed through ScreenStack or opened as a scene would.
     /// </summary>
     public class PopupTests : EngineTestBase
     {
