@@ -119,15 +119,15 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens {
 
 				// Keeps one entry per occupation, the last after sorting, which is the strongest.
 				// With two "Archer" entries at tier 1 and tier 3, only the tier 3 one remains.
-				List<LevelMonsterData> retList = new List<LevelMonsterData>();
+				List<LevelMonsterData> distinctMonsterDatas = new List<LevelMonsterData>();
 				List<string> occupations = monsters.Select((LevelMonsterData lm) => lm.OccupationName).Distinct().ToList();
 				foreach (var ocName in occupations)
 				{
 					List<LevelMonsterData> monstersFromSameOccupation = monsters.Where((LevelMonsterData lm) => lm.OccupationName == ocName).ToList();
 					monstersFromSameOccupation.Sort(this);
-					retList.Add(monstersFromSameOccupation.Last());
+					distinctMonsterDatas.Add(monstersFromSameOccupation.Last());
 				}
-				monsters = retList;
+				monsters = distinctMonsterDatas;
 				monsters.Sort(this);
 			}
 			else
